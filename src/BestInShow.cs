@@ -32,7 +32,7 @@ public class BestInShow : MonoBehaviour {
 		selectedSheep = contestant;
 
 		string clanname = PlayerInfo.Instance.clanID;
-		// An empty clan id means not in a co-op, which decides what the co-op button opens.
+		// An empty clan id means not in a co-op.
 		if(clanname.Length == 0)
 		{
 			isInCoop = false;
@@ -81,12 +81,12 @@ public class BestInShow : MonoBehaviour {
 
 	public void ShowJoinCoopView()
 	{
-
+		HUD.Instance.ShowSocialMenu();
 	}
 
 	public void ShowCoopInfo()
 	{
-
+		HUD.Instance.ShowSocialMenu();
 	}
 
 	public void ToggleChat()

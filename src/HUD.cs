@@ -144,7 +144,6 @@ public class HUD : MonoBehaviour {
 		Dog.OnDragDog				+= this.Dog_OnDragDog;
 
 		QuestManager.OnShowNewQuest += this.ShowNewQuestDialog;
-		QuestManager.OnQuestCompleted += this.ShowQuestCompletedDialogue;
 	}
 
 	/// <summary>
@@ -172,7 +171,6 @@ public class HUD : MonoBehaviour {
 		CameraMovement.OnCameraMove -= this.ExitCommandMode;
 		Sheep.OnDragSheep			-= this.HideSheepDetailView;
 		QuestManager.OnShowNewQuest -= this.ShowNewQuestDialog;
-		QuestManager.OnQuestCompleted -= this.ShowQuestCompletedDialogue;
 	}
 
 	// Use this for initialization
@@ -881,6 +879,7 @@ public class HUD : MonoBehaviour {
 	}
 
 	public void StartItemPlacement(Item item) {
+		s_BuildCosts = null;
 		this.interactionMode = InteractionMode.Mode_Placing;
 		this._selected = Game.Instance.StartItemPlacement(item);
 
@@ -889,6 +888,7 @@ public class HUD : MonoBehaviour {
 	}
 
 	public void MoveItem() {
+		s_BuildCosts = null;
 		if (null != this._selected) {
 			this.interactionMode = InteractionMode.Mode_MoveBuilding;
 			

@@ -50,7 +50,10 @@ public class PostOfficeMenu : MonoBehaviour
     
     void ShowWaitView()
     {
-        
+        // Only called while the wait is running, so the ready time is still ahead.
+        ulong readyTime = TownInfo.Instance.postOfficeLastUsedTime + TownInfo.Instance.postOfficeWaitTime;
+        int secondsLeft = (int)(readyTime - Game.Instance.GetAbsoluteMachineTime());
+        descriptionLabel.text = "You can send gifts again in " + syUtils.FormatSecondsToTimeString(secondsLeft);
     }
     
     void ShowGiftSelectView()

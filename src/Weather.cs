@@ -79,12 +79,12 @@ public class Weather:MonoBehaviour
 
     public bool IsRaining()
     {
-		return false;
+		return isRaining;
     }
 
     public bool ShouldRain()
     {
-		return false;
+		return Game.Instance.GetAbsoluteMachineTime() > PlayerInfo.Instance.rainLastUsedTime + rainWaitTime;
     }
 
 	// Use this for initialization
@@ -186,6 +186,7 @@ public class Weather:MonoBehaviour
         MusicController.Instance.StartRaining();
 		isRaining = true;
 		sRainElapsedTime = 0f;
+		PlayerInfo.Instance.rainLastUsedTime = Game.Instance.GetAbsoluteMachineTime();
 
         // weather cloud change
         maxClouds = 10;

@@ -85,6 +85,7 @@ public class Wolf : GameEntity
 			temp.y = walkingGoal.y;
 			
 			transform.position = temp;
+			this.Tick();
 		}
 		
 		transform.position += velocity * Time.deltaTime;

@@ -1,0 +1,4 @@
+public enum SheepFacing {
+	Facing_Left = 0,
+	Facing_Right = 1
+}

@@ -1,0 +1,4 @@
+public enum SheepGender {
+	Gender_Male,
+	Gender_Female
+}

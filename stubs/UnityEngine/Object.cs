@@ -1,0 +1,265 @@
+// Stand-in for the Unity engine (plain stand-in: no physics simulation, rendering or animation): the object model,
+// Object, GameObject, Component, Behaviour, MonoBehaviour, and the small attribute and yield types.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int counter;
+		internal int id = ++counter;
+		internal bool destroyed;
+		string _name = "";
+
+		public virtual string name { get => _name; set => _name = value; }
+
+		// Unity's fake null: a destroyed object equals null (two live or two distinct objects compare by reference).
+		public static bool operator ==(Object a, Object b)
+		{
+			if (a is null) return b is null || b.destroyed;
+			if (b is null) return a.destroyed;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) => !(a == b);
+		public override bool Equals(object o) => o is null ? destroyed : o is Object x && this == x;
+		public override int GetHashCode() => id;
+		public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
+		public int GetInstanceID() => id;
+
+		internal Object Copy()
+		{
+			var o = (Object)MemberwiseClone();
+			o.id = ++counter;
+			return o;
+		}
+
+		public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
+		public static void DestroyImmediate(Object obj) => Engine.DestroyImmediate(obj);
+		public static void DontDestroyOnLoad(Object target) { }
+		public static Object Instantiate(Object original) => Engine.Clone(original, null, null, null);
+		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, null, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+			(T)Engine.Clone(original, null, position, rotation);
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			var l = new List<T>();
+			foreach (var g in Engine.objects)
+				if (g.Live)
+				{
+					if (g is T x) l.Add(x);
+					foreach (var c in g.comps) if (!c.destroyed && c is T t) l.Add(t);
+				}
+			return l.ToArray();
+		}
+		public static T FindObjectOfType<T>() where T : Object { var a = FindObjectsOfType<T>(); return a.Length > 0 ? a[0] : null; }
+	}
+
+	public sealed class GameObject : Object
+	{
+		internal List<Component> comps = new List<Component>();
+		internal bool active = true, inScene;
+
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public Transform transform { get; }
+		public GameObject gameObject => this;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, true) { }
+		public GameObject(string name, params Type[] components) : this(name, true)
+		{
+			foreach (var t in components) AddComponent(t);
+		}
+		internal GameObject(string name, bool scene)
+		{
+			this.name = name;
+			inScene = scene;
+			transform = (Transform)Attach(new RectTransform());
+			Engine.objects.Add(this);
+		}
+
+		public bool activeSelf => active;
+		public bool activeInHierarchy => active && (transform.parentRef is null || transform.parentRef.gameObject.activeInHierarchy);
+		// In the scene, not destroyed and active: what lifecycle, Find and the pointer look at.
+		internal bool Live => inScene && !destroyed && activeInHierarchy;
+
+		public void SetActive(bool value)
+		{
+			if (active == value) return;
+			active = value;
+			Engine.Refresh(this);
+		}
+
+		public bool CompareTag(string t) => tag == t;
+
+		internal Component Attach(Component c)
+		{
+			c.go = this;
+			comps.Add(c);
+			return c;
+		}
+
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+		public Component AddComponent(Type type)
+		{
+			var c = Attach((Component)Activator.CreateInstance(type, true));
+			if (Live) Engine.Activate(c);
+			return c;
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (var c in comps) if (!c.destroyed && c is T t) return t;
+			return default;
+		}
+		public Component GetComponent(Type type)
+		{
+			foreach (var c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public T[] GetComponents<T>()
+		{
+			var l = new List<T>();
+			foreach (var c in comps) if (!c.destroyed && c is T t) l.Add(t);
+			return l.ToArray();
+		}
+		// Includes the object itself; without includeInactive, inactive objects and their children are skipped.
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			var l = new List<T>();
+			Collect(l, includeInactive);
+			return l.ToArray();
+		}
+		void Collect<T>(List<T> l, bool all)
+		{
+			if (destroyed || !all && !activeInHierarchy) return;
+			foreach (var c in comps) if (!c.destroyed && c is T t) l.Add(t);
+			foreach (var ch in transform.children) ch.gameObject.Collect(l, all);
+		}
+		public T GetComponentInChildren<T>(bool includeInactive = false)
+		{
+			var a = GetComponentsInChildren<T>(includeInactive);
+			return a.Length > 0 ? a[0] : default;
+		}
+		public T GetComponentInParent<T>()
+		{
+			for (var t = transform; !(t is null); t = t.parentRef)
+			{
+				var c = t.gameObject.GetComponent<T>();
+				if (c != null) return c;
+			}
+			return default;
+		}
+
+		public static GameObject Find(string name)
+		{
+			foreach (var g in Engine.objects) if (g.name == name && g.Live) return g;
+			return null;
+		}
+
+		// Calls the method (any access level) on every component of an active object.
+		public void SendMessage(string methodName, object value = null)
+		{
+			if (!Send(methodName, value)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		internal bool Send(string methodName, object value)
+		{
+			if (!Live) return false;
+			bool any = false;
+			foreach (var c in comps.ToArray())
+			{
+				if (c.destroyed) continue;
+				var t = c.GetType();
+				var m = (value != null ? Engine.Method(t, methodName, 1) : null) ?? Engine.Method(t, methodName, 0) ?? Engine.Method(t, methodName, 1);
+				if (m == null) continue;
+				any = true;
+				Engine.Invoke(c, m, m.GetParameters().Length == 0 ? null : new[] { value });
+			}
+			return any;
+		}
+	}
+
+	public class Component : Object
+	{
+		internal GameObject go;
+		internal bool awoken, started, enabledCalled;
+
+		public GameObject gameObject => go;
+		public Transform transform => go.transform;
+		public override string name { get => go?.name; set => go.name = value; }
+		public string tag { get => go.tag; set => go.tag = value; }
+		// Active and enabled in the scene: gets Start, Update and the rest.
+		internal bool Running => !destroyed && go.Live && (!(this is Behaviour b) || b.enabled);
+
+		public T GetComponent<T>() => go.GetComponent<T>();
+		public Component GetComponent(Type type) => go.GetComponent(type);
+		public T[] GetComponents<T>() => go.GetComponents<T>();
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
+		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+		public bool CompareTag(string t) => go.tag == t;
+		public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
+	}
+
+	public class Behaviour : Component
+	{
+		bool _enabled = true;
+		public bool enabled
+		{
+			get => _enabled;
+			set
+			{
+				if (_enabled == value) return;
+				_enabled = value;
+				if (go is null || destroyed) return;
+				if (!value) Engine.Deactivate(this);
+				else if (go.Live) Engine.Activate(this);
+			}
+		}
+		public bool isActiveAndEnabled => Running;
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+		public Coroutine StartCoroutine(string methodName)
+		{
+			var m = Engine.Method(GetType(), methodName, 0);
+			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
+		}
+		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
+		public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.name == methodName);
+		public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
+		public static void print(object message) => Debug.Log(message);
+	}
+
+	public class YieldInstruction { }
+	public class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal string name;
+		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal double wakeAt;
+		internal int frame;
+		internal Coroutine waitFor;
+		internal bool done;
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) { }
+	}
+}
