@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -26,8 +25,6 @@ public static class Host
 		"questAlert", "questAlertGlow", "arrowScreenSpace", "messageView", "bestInShowView", "sheepPickerView", "sheepPicker" };
 	// Runtime state the code fills itself (as are "_…" fields and entity references).
 	static readonly HashSet<string> Skip = new HashSet<string> { "arrowWorldSpace", "selected" };
-	// Children placed under a sibling field's child, as in the editor's hierarchy.
-	static readonly Dictionary<string, string> Parents = new Dictionary<string, string> { { "messageLabel", "messageView" } };
 	// What a "…Prefab" field's prefab carries ("Owner.field", then "field"; else the game type named like the field).
 	// Entity prefabs also get SpriteRenderer + BoxCollider2D + Animator.
 	static readonly Dictionary<string, Type[]> PrefabComponents = new Dictionary<string, Type[]> {
@@ -85,13 +82,6 @@ public static class Host
 
 	static bool IsGame(Type t) { return t != null && t.Assembly == GameAssembly; }
 
-	static GameObject NewObject(string name, GameObject parent, bool asset)
-	{
-		GameObject go = asset ? Engine.CreatePrefab(name) : new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent.transform);
-		return go;
-	}
-
 	static bool StartsHidden(string field, Type t)
 	{
 		return Hidden.Contains(field) || IsGame(t) && (t.Name.EndsWith("Menu") || t.GetMethods().Any(m => IsGame(m.DeclaringType)
@@ -122,15 +112,15 @@ public static class Host
 		if (!typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject)) return Resources.Load(name, t);
 		if (t != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(t)) {
 			// The same object, an owner up the path or a root component of that type before a new child.
-			Component near = owner.GetComponent(t) ?? path.FirstOrDefault(t.IsInstanceOfType) ?? rootComponents.FirstOrDefault(t.IsInstanceOfType);
+			Component near = owner.GetComponent(t) ?? path.FirstOrDefault(t.IsInstanceOfType) ?? (asset ? null : rootComponents.FirstOrDefault(t.IsInstanceOfType));
 			if (near != null && near != owner) return near;
 		}
 		Type extra;
 		ChildComponents.TryGetValue(owner.GetType().Name + "." + name, out extra);
-		string parentName;
-		GameObject parent = owner.gameObject;
-		if (Parents.TryGetValue(name, out parentName)) parent = owner.transform.Find(parentName)?.gameObject ?? parent;
-		GameObject go = NewObject(name, parent, asset);
+		// The dialog's label lives inside the dialog, as in the editor's hierarchy.
+		Transform parent = name == "messageLabel" ? owner.transform.Find("messageView") ?? owner.transform : owner.transform;
+		GameObject go = asset ? Engine.CreatePrefab(name) : new GameObject(name);
+		go.transform.SetParent(parent);
 		if (StartsHidden(name, t == typeof(GameObject) ? extra : t)) go.SetActive(false);
 		if (t == typeof(GameObject)) go.AddComponent<SpriteRenderer>();
 		Component comp = t == typeof(GameObject) ? null : go.GetComponent(t) ?? go.AddComponent(t);
