@@ -70,6 +70,13 @@ public static class Host
 		roots[0].GetComponent<Camera>().orthographic = true;
 		foreach (Component c in rootComponents.ToList()) Fill(c, false, new List<Component>());
 		foreach (GameObject go in roots) go.SetActive(true);
+		// The language buttons of the settings screen.
+		var languages = new GameObject("Languages");
+		foreach (string language in new[] { "English", "Spanish", "French" }) {
+			var button = new GameObject(language);
+			button.transform.SetParent(languages.transform);
+			button.AddComponent<I2.Loc.SetLanguage>()._Language = language;
+		}
 		Frames(10);
 	}
 
@@ -126,6 +133,7 @@ public static class Host
 		Component comp = t == typeof(GameObject) ? null : go.GetComponent(t) ?? go.AddComponent(t);
 		if (extra != null) Fill(go.AddComponent(extra), asset, path);
 		if (comp is Animator anim) { anim.SetBool("isHidden", name != "startButton"); if (!asset) alerts.Add(anim); }
+		if (comp is Button) go.AddComponent<Image>();
 		if (comp is AudioSource src) src.clip = Resources.Load(name, typeof(AudioClip)) as AudioClip;
 		if (comp != null) Fill(comp, asset, path);
 		return t == typeof(GameObject) ? go : (object)comp;
@@ -209,14 +217,16 @@ public static class Host
 		var step = new Vector2((x2 - x1) / 10, (y2 - y1) / 10);
 		Finger(new Vector2(x1, y1), Vector2.zero, TouchPhase.Began, true);
 		for (int i = 1; i <= 10; i++) Finger(new Vector2(x1 + step.x * i, y1 + step.y * i), step, TouchPhase.Moved, true);
-		Finger(new Vector2(x2, y2), step, TouchPhase.Ended, false);
+		// The finger rests a frame before it lifts, as when dropping something where it should go.
+		Finger(new Vector2(x2, y2), Vector2.zero, TouchPhase.Stationary, true);
+		Finger(new Vector2(x2, y2), Vector2.zero, TouchPhase.Ended, false);
 		Input.SetTouches();
 	}
 
 	static void Press(GameObject go, string method, string arg)
 	{
 		foreach (Component c in go.GetComponents<Component>()) {
-			MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name == method
+			MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(x => x.Name == method
 				&& x.GetParameters().Skip(arg == null ? 0 : 1).All(p => p.IsOptional) && (arg == null || x.GetParameters().Length > 0))
 				.OrderBy(x => x.GetParameters().Length).FirstOrDefault();
 			if (m == null) continue;

@@ -71,8 +71,9 @@ public class GameManager : MonoBehaviour {
 		Debug.Log("Starting a new game");
 		PlayerInfo.Instance.NewPlayer();
 		PlayerInfo.Instance.parseFarmInfo(GetNewFarm());
-		// The wolf waits its full time from now.
+		// The wolf and the rain wait their full time from now.
 		PlayerInfo.Instance.wolfLastAppearTime = Game.Instance.GetAbsoluteMachineTime();
+		PlayerInfo.Instance.rainLastUsedTime = PlayerInfo.Instance.wolfLastAppearTime;
 		SaveGame();
 		PlayerInfo.UpdateCrystalBalance();
 	}

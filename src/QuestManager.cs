@@ -90,13 +90,7 @@ public class QuestManager : MonoBehaviour {
 		// Next quest
 		_active = syUtils.GetAsInt(quest["next"]);
 		_progress = 0;
-		if (_active != 0) {
-			if (OnHasNewQuest != null)
-				OnHasNewQuest();
-			if (OnShowNewQuest != null)
-				OnShowNewQuest(_active);
-		}
-		PointTutorialArrow();
+		AnnounceQuest();
 	}
 
 	public void QuestShown(int questID) {
@@ -107,9 +101,7 @@ public class QuestManager : MonoBehaviour {
 	public void Load(Dictionary<string, object> dict) {
 		_active = syUtils.GetAsInt(dict["active"]);
 		_progress = syUtils.GetAsInt(dict["progress"]);
-		if (_active != 0 && OnHasNewQuest != null)
-			OnHasNewQuest();
-		PointTutorialArrow();
+		AnnounceQuest();
 	}
 
 	public Dictionary<string, object> Encode() {
@@ -117,6 +109,17 @@ public class QuestManager : MonoBehaviour {
 		dict.Add("active", _active);
 		dict.Add("progress", _progress);
 		return dict;
+	}
+
+	// The active quest's alert and prompt, then its tutorial arrow.
+	private void AnnounceQuest() {
+		if (_active != 0) {
+			if (OnHasNewQuest != null)
+				OnHasNewQuest();
+			if (OnShowNewQuest != null)
+				OnShowNewQuest(_active);
+		}
+		PointTutorialArrow();
 	}
 
 	// The tutorial arrow for the active quest: build button, buy-sheep button, or sheep to building.

@@ -24,7 +24,7 @@ namespace I2.Loc
 		public static string CurrentLanguage
 		{
 			get { Load(); return current; }
-			set { int i = IndexOf(value); if (i >= 0) current = languages[i]; }
+			set { int i = IndexOf(value); if (i >= 0) current = languages[i]; Debug.Log("Language: " + current); }
 		}
 
 		public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true, bool SkipDisabled = true)
