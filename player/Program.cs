@@ -132,7 +132,8 @@ public static class Host
 		if (t == typeof(GameObject)) go.AddComponent<SpriteRenderer>();
 		Component comp = t == typeof(GameObject) ? null : go.GetComponent(t) ?? go.AddComponent(t);
 		if (extra != null) Fill(go.AddComponent(extra), asset, path);
-		if (comp is Animator anim) { anim.SetBool("isHidden", name != "startButton"); if (!asset) alerts.Add(anim); }
+		// A flash animator is switched on by the code only while a tutorial step points at it.
+		if (comp is Animator anim) { anim.SetBool("isHidden", name != "startButton"); anim.enabled = name != "flashAnimator"; if (!asset) alerts.Add(anim); }
 		if (comp is Button) go.AddComponent<Image>();
 		if (comp is AudioSource src) src.clip = Resources.Load(name, typeof(AudioClip)) as AudioClip;
 		if (comp != null) Fill(comp, asset, path);
@@ -226,7 +227,7 @@ public static class Host
 	static void Press(GameObject go, string method, string arg)
 	{
 		foreach (Component c in go.GetComponents<Component>()) {
-			MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(x => x.Name == method
+			MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Where(x => x.Name == method
 				&& x.GetParameters().Skip(arg == null ? 0 : 1).All(p => p.IsOptional) && (arg == null || x.GetParameters().Length > 0))
 				.OrderBy(x => x.GetParameters().Length).FirstOrDefault();
 			if (m == null) continue;
@@ -251,18 +252,27 @@ public static class Host
 		return Convert.ChangeType(arg, t, CultureInfo.InvariantCulture);
 	}
 
+	// What a person sees of a widget: its text, a bar's fill, a picture, a greyed-out button.
+	static string Shown(Component c)
+	{
+		if (c is Text x) return x.text.Replace("\n", "\\n");
+		if (c is Slider s) return Mathf.RoundToInt(s.value * 100) + "%";
+		if (c is Image i && i.sprite != null) return "[" + i.sprite.name + "]";
+		return c is Button b && !b.interactable ? "(disabled)" : null;
+	}
+
 	static void PrintScreen()
 	{
-		foreach (var g in All().SelectMany(go => go.GetComponents<Text>()).Where(x => !string.IsNullOrEmpty(x.text))
-				.GroupBy(x => { Transform t = x.transform; while (t.parent != null) t = t.parent; return t.name; })) {
+		foreach (var g in All().SelectMany(go => go.GetComponents<Component>()).Select(c => (c, s: Shown(c))).Where(x => !string.IsNullOrEmpty(x.s))
+				.GroupBy(x => { Transform t = x.c.transform; while (t.parent != null) t = t.parent; return t.name; })) {
 			Console.WriteLine("[" + g.Key + "]");
-			foreach (Text x in g) {
-				string p = x.name;
-				for (Transform t = x.transform.parent; t != null && t.parent != null; t = t.parent) p = t.name + "/" + p;
-				Console.WriteLine("  " + p + ": " + x.text.Replace("\n", "\\n"));
+			foreach (var (c, s) in g) {
+				string p = c.name;
+				for (Transform t = c.transform.parent; t != null && t.parent != null; t = t.parent) p = t.name + "/" + p;
+				Console.WriteLine("  " + p + ": " + s);
 			}
 		}
-		var menus = All().Where(go => go.name == "messageView" || go.GetComponents<Component>().Any(IsMenu)).Select(go => go.name);
+		var menus = All().Where(go => new[] { "messageView", "commandPanel", "foodBar", "buildPanel" }.Contains(go.name) || go.GetComponents<Component>().Any(IsMenu)).Select(go => go.name);
 		Console.WriteLine("menus: " + string.Join(", ", menus));
 		var shown = alerts.Where(a => a != null && a.gameObject.activeInHierarchy && !a.GetBool("isHidden")).Select(a => a.gameObject.name);
 		Console.WriteLine("alerts: " + string.Join(", ", shown));

@@ -410,6 +410,7 @@ public class Game : MonoBehaviour {
 			} else {
 				_ghostHome.RemoveItem(_ghost.GetComponent<Item>());
 				_items.Add(_ghost);
+				QuestManager.Instance.Notify(QuestManager.QuestRequireType.QuestRequirement_UseItem, _ghost.GetComponent<Item>().typeID, 1);
 			}
 		}
 		Debug.Log("Placed " + _ghost.name + " at " + _ghost.transform.position);
@@ -493,6 +494,7 @@ public class Game : MonoBehaviour {
 		}
 
 		item.value -= 1;
+		HUD.Instance.itemCountLabel.text = item.value.ToString();
 		HUD.Instance.UseItemCompleted();
 	}
 

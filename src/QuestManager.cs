@@ -30,6 +30,7 @@ public class QuestManager : MonoBehaviour {
 
 	private int _active = 0;
 	private int _progress = 0;
+	private bool _promptPending = false;
 
 	void Awake() {
 		Instance = this;
@@ -87,10 +88,17 @@ public class QuestManager : MonoBehaviour {
 		if (tutorial)
 			HUD.Instance.ShowTutorialPromptDialog(questID);
 
-		// Next quest
+		// Next quest; after a tutorial quest its prompt waits until the completion prompt is dismissed.
 		_active = syUtils.GetAsInt(quest["next"]);
 		_progress = 0;
+		_promptPending = tutorial;
 		AnnounceQuest();
+	}
+
+	public void PromptDismissed() {
+		if (_promptPending && _active != 0 && OnShowNewQuest != null)
+			OnShowNewQuest(_active);
+		_promptPending = false;
 	}
 
 	public void QuestShown(int questID) {
@@ -116,7 +124,7 @@ public class QuestManager : MonoBehaviour {
 		if (_active != 0) {
 			if (OnHasNewQuest != null)
 				OnHasNewQuest();
-			if (OnShowNewQuest != null)
+			if (!_promptPending && OnShowNewQuest != null)
 				OnShowNewQuest(_active);
 		}
 		PointTutorialArrow();

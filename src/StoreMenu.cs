@@ -64,7 +64,7 @@ public class StoreMenu : MonoBehaviour
 				AudioManager.GetInstance().PlayConfirmSound();
 				GameManager.Instance.SaveGame();
 			},
-			() => HUD.Instance.ShowNotEnoughCrystalsAlert());
+			null);
 	}
 
 	public void WatchVideo()

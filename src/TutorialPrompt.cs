@@ -14,5 +14,6 @@ public class TutorialPrompt : MonoBehaviour
 	public void Dismiss()
 	{
 		gameObject.SetActive(false);
+		QuestManager.Instance.PromptDismissed();
 	}
 }
