@@ -7,10 +7,6 @@ using UnityEngine;
 /// </summary>
 public class Item : GameEntity {
 
-	// Kinds the data file has no id for: never true.
-	const int Fertilizer = 38, Bell = 39, Elixir = 41, Instagrow = 42, YouthPotion = 43, Perfume = 44,
-		Steroids = 45, Bulldozer = 46, Shovel = 47, IceMelter = 48;
-
 	public ItemCategory category;
 	public int value;
 
@@ -21,16 +17,16 @@ public class Item : GameEntity {
 	public bool IsGloves { get { return typeID == 37; } }
 	public bool IsGardenScissors { get { return typeID == 70; } }
 	public bool IsRedPocket { get { return typeID == 107; } }
-	public bool IsFertilizer { get { return typeID == Fertilizer; } }
-	public bool IsBell { get { return typeID == Bell; } }
-	public bool IsElixir { get { return typeID == Elixir; } }
-	public bool IsInstagrow { get { return typeID == Instagrow; } }
-	public bool IsYouthPotion { get { return typeID == YouthPotion; } }
-	public bool IsPerfume { get { return typeID == Perfume; } }
-	public bool IsSteroids { get { return typeID == Steroids; } }
-	public bool IsBulldozer { get { return typeID == Bulldozer; } }
-	public bool IsShovel { get { return typeID == Shovel; } }
-	public bool IsIceMelter { get { return typeID == IceMelter; } }
+	public bool IsFertilizer { get { return typeID == 38; } }
+	public bool IsBell { get { return typeID == 39; } }
+	public bool IsElixir { get { return typeID == 41; } }
+	public bool IsInstagrow { get { return typeID == 42; } }
+	public bool IsYouthPotion { get { return typeID == 43; } }
+	public bool IsPerfume { get { return typeID == 44; } }
+	public bool IsSteroids { get { return typeID == 45; } }
+	public bool IsBulldozer { get { return typeID == 46; } }
+	public bool IsShovel { get { return typeID == 47; } }
+	public bool IsIceMelter { get { return typeID == 48; } }
 
 	public void Init(int itemTypeID) {
 		typeID = itemTypeID;

@@ -67,8 +67,8 @@ public static class SheepState {
 	}
 
 	/// <summary>
-	/// Runs back to the start corner and stops there; EffectLifetime removes it two seconds
-	/// later, so the rest of this frame's Wolf.Update still finds its components.
+	/// Runs back to the start corner and stops there; it is destroyed two seconds later, so the
+	/// rest of this frame's Wolf.Update still finds its components.
 	/// </summary>
 	public class Wolf_Runaway : State<Wolf> {
 		static Wolf_Runaway s_Instance = new Wolf_Runaway();
@@ -84,7 +84,7 @@ public static class SheepState {
 		public override void Execute(Wolf wolf) {
 			Debug.Log("The wolf has left the farm");
 			wolf.velocity = Vector3.zero;
-			wolf.gameObject.AddComponent<EffectLifetime>();
+			Object.Destroy(wolf.gameObject, 2f);
 		}
 	}
 }
