@@ -10,7 +10,7 @@ namespace Facebook.Unity
 	public delegate void InitDelegate();
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public interface IResult
 	{
@@ -22,9 +22,8 @@ namespace Facebook.Unity
 	public interface IGraphResult : IResult { }
 	public interface IAppRequestResult : IResult { }
 	public interface IPayResult : IResult { }
-	public interface IAppInviteResult : IResult { }
 
-	public class FBResult : ILoginResult, IGraphResult, IAppRequestResult, IPayResult, IAppInviteResult
+	public class FBResult : ILoginResult, IGraphResult, IAppRequestResult, IPayResult
 	{
 		public IDictionary<string, object> ResultDictionary { get; private set; }
 		public string RawResult { get; private set; }
@@ -50,7 +49,7 @@ namespace Facebook.Unity
 
 		static FBResult Cancelled() { return new FBResult(new Dictionary<string, object> { { "cancelled", true } }); }
 
-		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
 		{
 			IsInitialized = true;
 			if (onInitComplete != null) onInitComplete();
@@ -71,12 +70,11 @@ namespace Facebook.Unity
 			callback(new FBResult(new Dictionary<string, object> { { "user_id", UserId }, { "access_token", "token-" + UserId } }));
 		}
 
-		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
 		{
 			List<object> data = new List<object>();
-			if (query.StartsWith("/me/friends"))
-				foreach (string id in FriendIds)
-					data.Add(new Dictionary<string, object> { { "id", id }, { "name", "Friend " + id }, { "first_name", "Friend" } });
+			foreach (string id in FriendIds)
+				data.Add(new Dictionary<string, object> { { "id", id }, { "name", "Friend " + id }, { "first_name", "Friend" } });
 			if (callback != null) callback(new FBResult(new Dictionary<string, object> { { "data", data } }));
 		}
 
@@ -107,10 +105,9 @@ namespace Facebook.Unity
 
 		public static class Mobile
 		{
-			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
+			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null)
 			{
 				UnityEngine.Debug.Log("FB: app invite " + appLinkUrl + " image " + previewImageUrl);
-				if (callback != null) callback(new FBResult(new Dictionary<string, object> { { "didComplete", true } }));
 			}
 		}
 	}

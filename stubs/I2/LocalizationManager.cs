@@ -27,16 +27,15 @@ namespace I2.Loc
 			set { int i = IndexOf(value); if (i >= 0) current = languages[i]; Debug.Log("Language: " + current); }
 		}
 
-		public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true, bool SkipDisabled = true)
+		public static bool HasLanguage(string Language)
 		{
 			return IndexOf(Language) >= 0;
 		}
 
 		// Parameters are applied on every call (the game never passes applyParameters, yet its terms carry them).
-		public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true,
-			bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)
+		public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true)
 		{
-			int li = IndexOf(overrideLanguage ?? CurrentLanguage);
+			int li = IndexOf(CurrentLanguage);
 			List<string> row;
 			if (li < 0 || !terms.TryGetValue(Term, out row) || li >= row.Count) return null;
 			return Regex.Replace(row[li], @"\{\[(.*?)\]\}", m => {

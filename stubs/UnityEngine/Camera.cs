@@ -8,7 +8,6 @@ namespace UnityEngine
 
 		public float orthographicSize { get; set; } = 384f;
 		public bool orthographic { get; set; } = true;
-		public Color backgroundColor { get; set; }
 
 		// The first enabled camera in the scene on an object tagged "MainCamera" or named "Main Camera".
 		public static Camera main

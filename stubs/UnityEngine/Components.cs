@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		public Vector2 offset { get; set; }
-		public bool isTrigger { get; set; }
 		internal virtual Vector2 LocalSize => DefaultSize;
 		internal Vector2 DefaultSize => GetComponent<SpriteRenderer>() != null ? new Vector2(Renderer.SpriteSize, Renderer.SpriteSize) : Vector2.one;
 		public Bounds bounds
@@ -43,7 +42,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		internal const float SpriteSize = 64;
-		public bool enabled { get; set; } = true;
 		public Material material { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
@@ -63,7 +61,6 @@ namespace UnityEngine
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public class SkinnedMeshRenderer : Renderer { }
@@ -74,12 +71,6 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public void SetBool(string name, bool value) => parameters[name] = value;
 		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-		public void SetTrigger(string name) => parameters[name] = true;
-		public void ResetTrigger(string name) => parameters.Remove(name);
-		public void SetInteger(string name, int value) => parameters[name] = value;
-		public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-		public void SetFloat(string name, float value) => parameters[name] = value;
-		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
 	}
 
 	public struct AnimatorStateInfo { }
@@ -89,11 +80,7 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool isPlaying => false;
 		public bool playOnAwake { get; set; } = true;
-		public bool loop { get; set; }
-		public float volume { get; set; } = 1f;
 		public void Play() => Debug.Log("[sound] " + (clip == null ? "null" : clip.name));
-		public void PlayOneShot(AudioClip c) => Debug.Log("[sound] " + (c == null ? "null" : c.name));
-		public void Stop() { }
 	}
 
 	public sealed class AudioClip : Object { }
@@ -103,7 +90,6 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text; }
 		public string text { get; }
 	}
@@ -116,7 +102,6 @@ namespace UnityEngine
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 }

@@ -132,13 +132,6 @@ namespace UnityEngine
 			doomed.Add((o, 0));
 		}
 
-		internal static void DestroyImmediate(Object o)
-		{
-			if (o == null || o is Transform) return;
-			Mark(o);
-			Kill(o);
-		}
-
 		static void Mark(Object o)
 		{
 			o.destroyed = true;
@@ -169,7 +162,7 @@ namespace UnityEngine
 
 		// Clones the whole hierarchy of a GameObject (or of a component's GameObject), remapping references inside it,
 		// then puts the clone in the scene: Awake and OnEnable run here, Start before its first Update.
-		internal static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
+		internal static Object Clone(Object original)
 		{
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src is null) return original.Copy();
@@ -178,21 +171,16 @@ namespace UnityEngine
 			foreach (var kv in map) if (kv.Key is Component c) CopyFields(c, kv.Value, map);
 			root.name = src.name + "(Clone)";
 			Transform t = root.transform;
-			if (parent is null)
-			{
-				t.localPosition = src.transform.position;
-				t.localRotation = src.transform.rotation;
-			}
-			else t.Link(parent);
-			if (pos != null) { t.position = pos.Value; t.rotation = rot.Value; }
-			SetScene(root, parent is null || parent.gameObject.inScene);
+			t.localPosition = src.transform.position;
+			t.localRotation = src.transform.rotation;
+			SetScene(root, true);
 			Refresh(root);
 			return original is Component oc ? (Object)map[oc] : root;
 		}
 
 		static GameObject CloneTree(GameObject s, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(s.name, false) { tag = s.tag, layer = s.layer, active = s.active };
+			var g = new GameObject(s.name, false) { tag = s.tag, active = s.active };
 			map[s] = g;
 			map[s.transform] = g.transform;
 			foreach (var c in s.comps)
@@ -236,14 +224,14 @@ namespace UnityEngine
 
 		// --- coroutines ---------------------------------------------------------------------------------------------
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!owner.gameObject.Live)
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = owner, name = name };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Step(co);

@@ -12,7 +12,6 @@ namespace UnityEngine.EventSystems
 		void OnEnable() { current = this; }
 		void OnDisable() { if (current == this) current = null; }
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { }
-		public bool IsPointerOverGameObject() => false;
 	}
 
 	public class BaseEventData
@@ -28,6 +27,5 @@ namespace UnityEngine.EventSystems
 
 	public struct RaycastResult
 	{
-		public GameObject gameObject;
 	}
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is null ? destroyed : o is Object x && this == x;
 		public override int GetHashCode() => id;
 		public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
-		public int GetInstanceID() => id;
 
 		internal Object Copy()
 		{
@@ -36,13 +35,8 @@ namespace UnityEngine
 		}
 
 		public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Engine.DestroyImmediate(obj);
 		public static void DontDestroyOnLoad(Object target) { }
-		public static Object Instantiate(Object original) => Engine.Clone(original, null, null, null);
-		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-			(T)Engine.Clone(original, null, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
@@ -55,7 +49,6 @@ namespace UnityEngine
 				}
 			return l.ToArray();
 		}
-		public static T FindObjectOfType<T>() where T : Object { var a = FindObjectsOfType<T>(); return a.Length > 0 ? a[0] : null; }
 	}
 
 	public sealed class GameObject : Object
@@ -64,16 +57,10 @@ namespace UnityEngine
 		internal bool active = true, inScene;
 
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public Transform transform { get; }
 		public GameObject gameObject => this;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool scene)
 		{
 			this.name = name;
@@ -93,8 +80,6 @@ namespace UnityEngine
 			active = value;
 			Engine.Refresh(this);
 		}
-
-		public bool CompareTag(string t) => tag == t;
 
 		internal Component Attach(Component c)
 		{
@@ -127,32 +112,18 @@ namespace UnityEngine
 			foreach (var c in comps) if (!c.destroyed && c is T t) l.Add(t);
 			return l.ToArray();
 		}
-		// Includes the object itself; without includeInactive, inactive objects and their children are skipped.
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		// Includes the object itself; inactive objects and their children are skipped.
+		public T[] GetComponentsInChildren<T>()
 		{
 			var l = new List<T>();
-			Collect(l, includeInactive);
+			Collect(l);
 			return l.ToArray();
 		}
-		void Collect<T>(List<T> l, bool all)
+		void Collect<T>(List<T> l)
 		{
-			if (destroyed || !all && !activeInHierarchy) return;
+			if (destroyed || !activeInHierarchy) return;
 			foreach (var c in comps) if (!c.destroyed && c is T t) l.Add(t);
-			foreach (var ch in transform.children) ch.gameObject.Collect(l, all);
-		}
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			var a = GetComponentsInChildren<T>(includeInactive);
-			return a.Length > 0 ? a[0] : default;
-		}
-		public T GetComponentInParent<T>()
-		{
-			for (var t = transform; !(t is null); t = t.parentRef)
-			{
-				var c = t.gameObject.GetComponent<T>();
-				if (c != null) return c;
-			}
-			return default;
+			foreach (var ch in transform.children) ch.gameObject.Collect(l);
 		}
 
 		public static GameObject Find(string name)
@@ -191,18 +162,13 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go.transform;
 		public override string name { get => go?.name; set => go.name = value; }
-		public string tag { get => go.tag; set => go.tag = value; }
 		// Active and enabled in the scene: gets Start, Update and the rest.
 		internal bool Running => !destroyed && go.Live && (!(this is Behaviour b) || b.enabled);
 
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public bool CompareTag(string t) => go.tag == t;
-		public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
+		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 	}
 
 	public class Behaviour : Component
@@ -220,22 +186,17 @@ namespace UnityEngine
 				else if (go.Live) Engine.Activate(this);
 			}
 		}
-		public bool isActiveAndEnabled => Running;
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine(string methodName)
 		{
 			var m = Engine.Method(GetType(), methodName, 0);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
+			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
 		}
-		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
-		public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.name == methodName);
-		public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class YieldInstruction { }
@@ -247,7 +208,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal string name;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal double wakeAt;
 		internal int frame;
@@ -256,7 +216,6 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{

@@ -20,12 +20,10 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		public static void InitState(int seed) => rng = new System.Random(seed);
 		// The maximum is excluded.
 		public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
 		// The maximum is included; min > max is fine.
 		public static float Range(float min, float max) => min + (max - min) * (float)rng.NextDouble();
-		public static float value => (float)rng.NextDouble();
 	}
 
 	public static class Debug
@@ -35,10 +33,8 @@ namespace UnityEngine
 			Console.Out.WriteLine(message == null ? "Null" : message.ToString());
 			Console.Out.Flush();
 		}
-		public static void LogWarning(object message) => Log(message);
 		public static void LogError(object message) => Log(message);
 		public static void LogException(Exception exception) => Log(exception);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -48,7 +44,6 @@ namespace UnityEngine
 		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	public static class Input
@@ -62,10 +57,6 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches) => current = touches ?? new Touch[0];
 		public static int touchCount => current.Length;
 		public static Touch GetTouch(int index) => current[index];
-		public static Touch[] touches => (Touch[])current.Clone();
-		public static bool GetMouseButton(int button) => button == 0 && mouseButtonHeld;
-		public static bool GetMouseButtonDown(int button) => button == 0 && mouseButtonHeld && !prevHeld;
-		public static bool GetMouseButtonUp(int button) => button == 0 && !mouseButtonHeld && prevHeld;
 
 		internal static void Reset()
 		{
@@ -78,26 +69,23 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Transform transform => collider == null ? null : collider.transform;
 	}
 
 	// Only what the pointer needs: which collider boxes contain a point (no simulation).
 	public static class Physics2D
 	{
-		public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = -1)
+		public static RaycastHit2D GetRayIntersection(Ray ray)
 		{
 			var h = Engine.Hits(ray.origin);
 			return h.Count > 0 ? new RaycastHit2D { collider = h[0] } : default;
 		}
-		public static int GetRayIntersectionNonAlloc(Ray ray, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = -1)
+		public static int GetRayIntersectionNonAlloc(Ray ray, RaycastHit2D[] results)
 		{
 			var h = Engine.Hits(ray.origin);
 			int n = Math.Min(h.Count, results.Length);
 			for (int i = 0; i < n; i++) results[i] = new RaycastHit2D { collider = h[i] };
 			return n;
 		}
-		public static Collider2D OverlapPoint(Vector2 point) { var h = Engine.Hits(point); return h.Count > 0 ? h[0] : null; }
-		public static Collider2D[] OverlapPointAll(Vector2 point) => Engine.Hits(point).ToArray();
 	}
 
 	public static class Resources
@@ -110,7 +98,6 @@ namespace UnityEngine
 		internal static void Reset() { prefabs.Clear(); loaded.Clear(); }
 
 		public static Object Load(string path) => Load(path, null);
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
 		// Registered prefabs; TextAssets from RootPath/<path>.json|.txt|.csv; for any other asset type (the art is
 		// missing) a blank placeholder of that type named after the file. Without a type: a prefab, a text, an
@@ -163,15 +150,9 @@ namespace UnityEngine
 
 		static void Set(string key, object value) { Data[key] = value; Save(); }
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value);
 		public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) =>
-			Data.TryGetValue(key, out var v) ? v is float f ? f : v is int i ? i : defaultValue : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-		public static bool HasKey(string key) => Data.ContainsKey(key);
-		public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-		public static void DeleteAll() { Data.Clear(); Save(); }
+		public static string GetString(string key) => Data.TryGetValue(key, out var v) && v is string s ? s : "";
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
 	}
 
@@ -193,7 +174,6 @@ namespace UnityEngine
 		{
 			public bool authenticated { get; set; }
 			public string id => PlayerId ?? "";
-			public string userName => id;
 			public void Authenticate(Action<bool> callback)
 			{
 				authenticated = !string.IsNullOrEmpty(PlayerId);
@@ -208,8 +188,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		string id { get; }
-		string userName { get; }
-		bool authenticated { get; }
 		void Authenticate(System.Action<bool> callback);
 	}
 }
