@@ -67,7 +67,6 @@ public static class Host
 		}
 		roots[0].tag = "MainCamera";
 		roots[0].transform.position = new Vector3(1024, 1024, -10);
-		roots[0].GetComponent<Camera>().orthographic = true;
 		foreach (Component c in rootComponents.ToList()) Fill(c, false, new List<Component>());
 		foreach (GameObject go in roots) go.SetActive(true);
 		// The language buttons of the settings screen.
@@ -227,7 +226,7 @@ public static class Host
 	static void Press(GameObject go, string method, string arg)
 	{
 		foreach (Component c in go.GetComponents<Component>()) {
-			MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Where(x => x.Name == method
+			MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(x => x.Name == method
 				&& x.GetParameters().Skip(arg == null ? 0 : 1).All(p => p.IsOptional) && (arg == null || x.GetParameters().Length > 0))
 				.OrderBy(x => x.GetParameters().Length).FirstOrDefault();
 			if (m == null) continue;
@@ -303,7 +302,7 @@ public static class Host
 			Func<int, float> F = i => float.Parse(a[i], CultureInfo.InvariantCulture);
 			GameObject go = a.Length > 1 && (a[0] == "tapon" || a[0] == "press") ? Find(a[1]) : null;
 			if (a.Length == 0) return "";
-			else if (a[0] == "quit") { Console.WriteLine("bye"); return tee.ToString(); }
+			else if (a[0] == "quit") { Engine.Pause(); Console.WriteLine("bye"); return tee.ToString(); }
 			else if (a[0] == "wait") Frames(Mathf.RoundToInt(F(1) / FrameTime));
 			else if (a[0] == "tap") Tap(F(1), F(2));
 			else if (a[0] == "drag") Drag(F(1), F(2), F(3), F(4));
@@ -340,6 +339,6 @@ public static class Host
 		Start();
 		string line;
 		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") Run(line);
-		Console.WriteLine("bye");
+		Run("quit");
 	}
 }

@@ -97,6 +97,12 @@ public class GameManager : MonoBehaviour {
 		Debug.Log("Game saved");
 	}
 
+	// Leaving the game sends it to the background: save what was done.
+	void OnApplicationPause(bool pauseStatus) {
+		if (pauseStatus)
+			SaveGame();
+	}
+
 	////////////////////////////////////////////////////////////
 	// DEFINITIONS
 

@@ -214,7 +214,7 @@ public class Weather:MonoBehaviour
         {
 		    GrassPatch[] grass = Grass.Instance.GetGrassPatches();
 
-		    int index = UnityEngine.Random.Range(0, grass.Length-1);
+		    int index = UnityEngine.Random.Range(0, grass.Length);
 
 		    GrassPatch grassTile = grass[index];
 		    grassTile.Water( 10 );

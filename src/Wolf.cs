@@ -231,7 +231,7 @@ public class Wolf : GameEntity
         float z = 0.0f;
 		Vector3[] spots = { new Vector3( 0, 0, z ), new Vector3( 0, 2048, z ), new Vector3( 2048, 0, z ), new Vector3( 2048, 2048, z ) };
 
-		int index = UnityEngine.Random.Range(0, 3);
+		int index = UnityEngine.Random.Range(0, spots.Length);
 
 		return spots[ index ];
 	}

@@ -25,9 +25,11 @@ static class Play
 	/// <summary>A new launch on the same device and server: the process-wide SDK state starts anew.</summary>
 	public static void Restart(string fbUser = null, string friends = null, string googlePlayID = null)
 	{
+		// Signed out: a sign-in with no user is cancelled and drops the session.
+		FB.UserId = null;
+		FB.LogInWithReadPermissions(new List<string>(), result => { });
 		FB.UserId = fbUser;
 		FB.FriendIds = friends == null ? new List<string>() : new List<string>(friends.Split(','));
-		FB.LogOut();
 		FB.Canvas.PayCompleted = false;
 		Social.PlayerId = googlePlayID;
 		FacebookHelper.loggedIn = false;

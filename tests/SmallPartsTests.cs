@@ -101,7 +101,7 @@ public class SmallPartsTests
 		parent.transform.position = new Vector3(10, 20, 0);
 		child.transform.localPosition = new Vector3(5, -3, 0);
 		Animator animator = child.AddComponent<Animator>();
-		AnimationExitPosition behaviour = ScriptableObject.CreateInstance<AnimationExitPosition>();
+		AnimationExitPosition behaviour = new AnimationExitPosition();
 
 		behaviour.OnStateEnter(animator, new AnimatorStateInfo(), 0);
 		Assert.Equal(new Vector3(15, 17, 0), parent.transform.position);

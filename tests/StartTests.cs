@@ -63,6 +63,17 @@ public class StartTests
 	}
 
 	[Fact]
+	public void QuittingSavesWhatWasDoneSinceTheLastSave()
+	{
+		Play.NewGame();
+		Play.Run("press HUD ShowBuildMenu supplies", "press buildMenu Buy 60", "press tutorialPrompt Dismiss",
+			"press HUD ShowBuildMenu decorations", "press buildMenu Buy 90", "drag 512 384 512 510", "press HUD ConfirmUnitPlacement", "quit");
+
+		Play.Restart();
+		Assert.Equal(new Vector3(1024, 1150, 0), Game.Instance.GetDecorations()[2].transform.position);
+	}
+
+	[Fact]
 	public void HudShowsTheStatus()
 	{
 		Play.NewGame();

@@ -18,13 +18,6 @@ public class WolfWeatherTests
 		return best;
 	}
 
-	static int Water()
-	{
-		int sum = 0;
-		foreach (GrassPatch p in Grass.Instance.GetGrassPatches()) sum += p.water;
-		return sum;
-	}
-
 	[Fact]
 	public void WolfComesScaresSheepAndRunsAwayAfterFiveShots()
 	{
@@ -188,17 +181,17 @@ public class WolfWeatherTests
 		Play.Player.rainLastUsedTime = now - w.rainWaitTime - 1;
 		Assert.True(w.ShouldRain());
 
-		int water = Water();
+		foreach (GrassPatch p in Grass.Instance.GetGrassPatches()) p.water = 0;
 		string output = Play.Run("wait 1");
 		Assert.True(w.IsRaining());
 		Assert.Contains("Music: rain", output);
 		Assert.Contains("[sound] 31_lightning_0", output);
-		Assert.True(Water() > water);
 		Assert.True(Play.Player.rainLastUsedTime >= now);
 		Assert.True(w.cloudGroup.transform.childCount > 5);
 
 		output = Play.Run("wait 10");
 		Assert.False(w.IsRaining());
+		Assert.All(Grass.Instance.GetGrassPatches(), p => Assert.True(p.water > 0));
 		Assert.Contains("Music: farm", output);
 		Assert.Equal(5, w.maxClouds);
 		Assert.False(w.ShouldRain());

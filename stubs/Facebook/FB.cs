@@ -57,8 +57,6 @@ namespace Facebook.Unity
 
 		public static void ActivateApp() { UnityEngine.Debug.Log("FB: app activated"); }
 
-		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
-
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			if (string.IsNullOrEmpty(UserId)) {

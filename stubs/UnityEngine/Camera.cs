@@ -7,7 +7,6 @@ namespace UnityEngine
 		internal static Camera cached;
 
 		public float orthographicSize { get; set; } = 384f;
-		public bool orthographic { get; set; } = true;
 
 		// The first enabled camera in the scene on an object tagged "MainCamera" or named "Main Camera".
 		public static Camera main

@@ -94,10 +94,7 @@ namespace UnityEngine
 		public string text { get; }
 	}
 
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-	}
+	public class ScriptableObject : Object { }
 
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{

@@ -57,6 +57,12 @@ namespace UnityEngine
 			Social.Reset();
 		}
 
+		// The game goes to the background (as a phone leaves it): OnApplicationPause(true) to the active objects' components.
+		public static void Pause()
+		{
+			foreach (var g in objects.ToArray()) g.Send("OnApplicationPause", true);
+		}
+
 		public static List<GameObject> RootObjects() => objects.Where(g => g.inScene && !g.destroyed && g.transform.parentRef is null).ToList();
 
 		// An asset object: outside the scene, no lifecycle; Instantiate clones it into the scene.
@@ -160,22 +166,20 @@ namespace UnityEngine
 
 		// --- Instantiate --------------------------------------------------------------------------------------------
 
-		// Clones the whole hierarchy of a GameObject (or of a component's GameObject), remapping references inside it,
-		// then puts the clone in the scene: Awake and OnEnable run here, Start before its first Update.
-		internal static Object Clone(Object original)
+		// Clones the whole hierarchy of a GameObject, remapping references inside it, then puts the clone in the scene:
+		// Awake and OnEnable run here, Start before its first Update.
+		internal static GameObject Clone(GameObject src)
 		{
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src is null) return original.Copy();
 			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CloneTree(src, map);
 			foreach (var kv in map) if (kv.Key is Component c) CopyFields(c, kv.Value, map);
 			root.name = src.name + "(Clone)";
 			Transform t = root.transform;
 			t.localPosition = src.transform.position;
-			t.localRotation = src.transform.rotation;
+			t.localRotation = src.transform.localRotation;
 			SetScene(root, true);
 			Refresh(root);
-			return original is Component oc ? (Object)map[oc] : root;
+			return root;
 		}
 
 		static GameObject CloneTree(GameObject s, Dictionary<Object, Object> map)
@@ -231,8 +235,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = owner };
-			co.stack.Push(routine);
+			var co = new Coroutine { owner = owner, routine = routine };
 			coroutines.Add(co);
 			Step(co);
 			return co;
@@ -244,23 +247,17 @@ namespace UnityEngine
 			coroutines.RemoveAll(co => co.done);
 		}
 
-		// Runs the coroutine to its next yield: null waits a frame, WaitForSeconds scaled time, a Coroutine its end,
-		// an IEnumerator runs nested.
+		// Runs the coroutine to its next yield: null waits a frame, WaitForSeconds scaled time.
 		static void Step(Coroutine co)
 		{
 			co.frame = Time.frameCount;
 			co.wakeAt = 0;
-			co.waitFor = null;
-			while (co.stack.Count > 0)
+			bool more;
+			try { more = co.routine.MoveNext(); }
+			catch (Exception x) { Debug.LogException(x); more = false; }
+			if (more)
 			{
-				var e = co.stack.Peek();
-				bool more;
-				try { more = e.MoveNext(); }
-				catch (Exception x) { Debug.LogException(x); break; }
-				if (!more) { co.stack.Pop(); continue; }
-				if (e.Current is IEnumerator inner) { co.stack.Push(inner); continue; }
-				if (e.Current is WaitForSeconds w) co.wakeAt = Time.t + w.seconds;
-				else if (e.Current is Coroutine other) co.waitFor = other;
+				if (co.routine.Current is WaitForSeconds w) co.wakeAt = Time.t + w.seconds;
 				return;
 			}
 			co.done = true;
@@ -273,7 +270,7 @@ namespace UnityEngine
 			{
 				if (co.done) continue;
 				if (co.owner == null || !co.owner.gameObject.Live) { co.done = true; coroutines.Remove(co); continue; }
-				if (co.frame == Time.frameCount || Time.t < co.wakeAt || co.waitFor != null && !co.waitFor.done) continue;
+				if (co.frame == Time.frameCount || Time.t < co.wakeAt) continue;
 				Step(co);
 			}
 		}

@@ -59,27 +59,18 @@ namespace UnityEngine
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
 	}
 
+	// A rotation about the z axis only (the only kind the game makes).
 	public struct Quaternion
 	{
-		public float x, y, z, w;
-		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public float z, w;
 
-		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
-		static Quaternion Axis(float deg, float ax, float ay, float az)
+		public static Quaternion identity => new Quaternion { w = 1 };
+		// Degrees; x and y are ignored.
+		public static Quaternion Euler(float x, float y, float z)
 		{
-			double h = deg * Math.PI / 360;
-			float s = (float)Math.Sin(h);
-			return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(h));
+			double h = z * Math.PI / 360;
+			return new Quaternion { z = (float)Math.Sin(h), w = (float)Math.Cos(h) };
 		}
-		// Degrees; z, then x, then y, as in Unity.
-		public static Quaternion Euler(float x, float y, float z) => Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
-		public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
-		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
-			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-			a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
 	}
 
 	public struct Color

@@ -27,16 +27,9 @@ namespace UnityEngine
 		public override int GetHashCode() => id;
 		public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
-		internal Object Copy()
-		{
-			var o = (Object)MemberwiseClone();
-			o.id = ++counter;
-			return o;
-		}
-
 		public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 		public static void DontDestroyOnLoad(Object target) { }
-		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
+		public static GameObject Instantiate(GameObject original) => Engine.Clone(original);
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
@@ -208,10 +201,9 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal IEnumerator routine;
 		internal double wakeAt;
 		internal int frame;
-		internal Coroutine waitFor;
 		internal bool done;
 	}
 

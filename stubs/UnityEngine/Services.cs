@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (plain stand-in: no physics simulation, rendering or animation): the static services
-// Time, Random, Debug, Input, Physics2D, Resources, PlayerPrefs, Screen and Social. Input, Screen, Resources.RootPath,
-// Resources.RegisterPrefab, PlayerPrefs.FilePath and Social.PlayerId are set by the host.
+// Time, Random, Debug, Input, Physics2D, Resources, PlayerPrefs, Screen and Social. The host sets Input and registers
+// prefabs; PlayerPrefs.FilePath and Social.PlayerId come from SHEEP_PREFS and SHEEP_GOOGLE_PLAY_ID (tests set them).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,7 +90,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static string RootPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		static readonly string RootPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
@@ -158,8 +158,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1024;
-		public static int height { get; set; } = 768;
+		public static int width => 1024;
+		public static int height => 768;
 	}
 
 	// Google Play sign-in stand-in: signed in when PlayerId (env SHEEP_GOOGLE_PLAY_ID) names a player.

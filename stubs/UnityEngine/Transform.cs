@@ -22,11 +22,6 @@ namespace UnityEngine
 			get => parentRef is null ? localPosition : parentRef.position + Vector3.Scale(parentRef.lossyScale, localPosition);
 			set => localPosition = parentRef is null ? value : Div(value - parentRef.position, parentRef.lossyScale);
 		}
-		public Quaternion rotation
-		{
-			get => parentRef is null ? localRotation : parentRef.rotation * localRotation;
-			set => localRotation = parentRef is null ? value : Quaternion.Inverse(parentRef.rotation) * value;
-		}
 
 		static float Div(float a, float b) => b == 0 ? a : a / b;
 		static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z));
@@ -45,12 +40,10 @@ namespace UnityEngine
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
 			Link(p);
 			if (worldPositionStays)
 			{
 				position = pos;
-				rotation = rot;
 				localScale = p is null ? scale : Div(scale, p.lossyScale);
 			}
 			if (!(p is null)) Engine.SetScene(gameObject, p.gameObject.inScene);
