@@ -528,6 +528,9 @@ public class Game : MonoBehaviour {
 		HUD.Instance.HideWolfAlert();
 		PlayerInfo.Instance.hasWolf = false;
 		PlayerInfo.Instance.wolfLastAppearTime = GetAbsoluteMachineTime();
+		// A wolf that runs away is no longer a target for the shotgun.
+		foreach (Wolf wolf in FindObjectsOfType<Wolf>())
+			wolf.flags = GameEntity.EntityFlags.None;
 	}
 
 	public void ZoomToWolf() {

@@ -142,6 +142,8 @@ public class QuestManager : MonoBehaviour {
 			if (type == QuestRequireType.QuestRequirement_UseBuilding) {
 				if (Game.Instance._flock.Count == 0)
 					HUD.Instance.ShowBuySheepArrow();
+				else if (null == Game.Instance.FindClosestBuildingOfType(typeID, Vector3.zero, false))
+					HUD.Instance.ShowBuildButtonArrow();	// none of that type on the farm: build one first
 				else
 					HUD.Instance.ShowTutorialArrowForQuest(type, typeID, _active);
 				return;

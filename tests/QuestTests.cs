@@ -90,6 +90,18 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void TheBarnQuestWithNoBarnPointsAtTheBuildButton()
+	{
+		Play.NewGame();
+		Play.Run("tapon Barn", "press HUD HandleCommand bulldoze", "press GameManager MessageYes");
+		Quests.Load(new Dictionary<string, object> { {"active", 62}, {"progress", 0} });
+		HUD hud = HUD.Instance;
+		Assert.True(hud.arrowScreenSpace.activeSelf);
+		Assert.Equal(hud.buildButton.transform, hud.arrowScreenSpace.transform.parent);
+		Assert.Null(hud.arrowWorldSpace);
+	}
+
+	[Fact]
 	public void ExpOverTheNextLevelRaisesTheLevelWithTheAlert()
 	{
 		Play.NewGame();

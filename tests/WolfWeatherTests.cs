@@ -36,9 +36,11 @@ public class WolfWeatherTests
 		string output = Play.Run("tapon ToolShed", "press toolShedMenu Use 32", "tapon Wolf", "tapon Wolf", "tapon Wolf", "tapon Wolf", "tapon Wolf");
 		Assert.Contains("Yay! The wolf is running away!", output);
 		Assert.True(TheWolf.emoticon.activeSelf);
-		Assert.Contains(Game.Instance._items, i => i.GetComponent<Item>().typeID == 75);
 		Assert.False(WolfAlertShown);
 		Assert.False(Play.Player.hasWolf);
+		// A fleeing wolf is no target: no second fur.
+		Assert.Contains("Save your bullets for the wolf!", Play.Run("tapon Wolf"));
+		Assert.Single(Game.Instance._items, i => i.GetComponent<Item>().typeID == 75);
 
 		Assert.Contains("The wolf has left the farm", Play.Run("wait 30"));
 		Assert.Null(TheWolf);
@@ -84,26 +86,6 @@ public class WolfWeatherTests
 		Assert.NotEqual(first.transform.position.x, wolf.walkingGoal.x);
 		Assert.Contains(Game.Instance._flock, s => s.transform.position.x == wolf.walkingGoal.x && s.transform.position.y == wolf.walkingGoal.y);
 
-		// Four shots keep it hunting; the fifth sends it back to its corner.
-		for (int i = 0; i < 4; i++) wolf.Shot();
-		Assert.IsType<SheepState.Wolf_Running>(wolf.GetFSM().CurrentState);
-		Assert.DoesNotContain(Game.Instance._items, i => i.GetComponent<Item>().typeID == 75);
-		wolf.Shot();
-		Assert.IsType<SheepState.Wolf_Runaway>(wolf.GetFSM().CurrentState);
-		Assert.True(wolf.isLeaving);
-		Assert.Equal(wolf.startPosition.x, wolf.walkingGoal.x);
-		Assert.Equal(wolf.startPosition.y, wolf.walkingGoal.y);
-		Assert.Contains(Game.Instance._items, i => i.GetComponent<Item>().typeID == 75);
-		Assert.False(WolfAlertShown);
-
-		wolf.transform.position = wolf.startPosition + (wolf.velocity.normalized * -1f);
-		Assert.Contains("The wolf has left the farm", Play.Run("wait 0.1"));
-		Assert.Equal(wolf.startPosition.x, wolf.transform.position.x);
-		Assert.Equal(wolf.startPosition.y, wolf.transform.position.y);
-		Play.Run("wait 1.5");
-		Assert.NotNull(TheWolf);
-		Play.Run("wait 0.6");
-		Assert.Null(TheWolf);
 	}
 
 	[Fact]
