@@ -71,7 +71,7 @@ public static class Host
 		foreach (GameObject go in roots) go.SetActive(true);
 		// The language buttons of the settings screen.
 		var languages = new GameObject("Languages");
-		foreach (string language in new[] { "English", "Spanish", "French" }) {
+		foreach (string language in new[] { "English", "Spanish" }) {
 			var button = new GameObject(language);
 			button.transform.SetParent(languages.transform);
 			button.AddComponent<I2.Loc.SetLanguage>()._Language = language;
@@ -217,7 +217,8 @@ public static class Host
 		var step = new Vector2((x2 - x1) / 10, (y2 - y1) / 10);
 		Finger(new Vector2(x1, y1), Vector2.zero, TouchPhase.Began, true);
 		for (int i = 1; i <= 10; i++) Finger(new Vector2(x1 + step.x * i, y1 + step.y * i), step, TouchPhase.Moved, true);
-		// The finger rests a frame before it lifts, as when dropping something where it should go.
+		// HUD.Update ends a sheep or dog drag only on a still release (under one pixel this frame and the last),
+		// so the finger rests a frame before it lifts.
 		Finger(new Vector2(x2, y2), Vector2.zero, TouchPhase.Stationary, true);
 		Finger(new Vector2(x2, y2), Vector2.zero, TouchPhase.Ended, false);
 		Input.SetTouches();

@@ -27,8 +27,8 @@ public class BuildMenu : MonoBehaviour
 		{
 			int favors = Price(unit, "favors");
 			string price = favors > 0 ? favors + " crystals" : "$" + Price(unit, "cash");
-			GameObject row = new GameObject(unit["name"].ToString().Replace(" ", ""));
-			row.AddComponent<Text>().text = unit["name"] + " - " + price + " (Buy " + unit["typeID"] + ")";
+			GameObject row = new GameObject("Buy" + unit["typeID"]);
+			row.AddComponent<Text>().text = unit["name"] + " - " + price;
 			row.transform.SetParent(scrollView.transform);
 		}
 	}

@@ -191,17 +191,12 @@ public class Game : MonoBehaviour {
 		return closest;
 	}
 
-	static bool Covers(GameObject go, Vector3 p) {
-		Bounds b = go.GetComponent<Collider2D>().bounds;
-		return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y;
-	}
-
 	/// <summary>
 	/// An active entity whose collider contains the point (x,y) and that has one of the flags.
 	/// </summary>
 	public GameEntity FindObjectAt(Vector3 worldPos, uint flagMask) {
 		foreach (GameEntity entity in FindObjectsOfType<GameEntity>()) {
-			if (((uint)entity.flags & flagMask) != 0 && entity.gameObject.activeInHierarchy && Covers(entity.gameObject, worldPos)) {
+			if (((uint)entity.flags & flagMask) != 0 && entity.gameObject.activeInHierarchy && entity.GetComponent<Collider2D>().OverlapPoint(worldPos)) {
 				return entity;
 			}
 		}
@@ -210,7 +205,7 @@ public class Game : MonoBehaviour {
 
 	public Building FindBuildingAt(Vector3 worldPos) {
 		foreach (GameObject go in _buildings) {
-			if (Covers(go, worldPos)) {
+			if (go.GetComponent<Collider2D>().OverlapPoint(worldPos)) {
 				return go.GetComponent<Building>();
 			}
 		}

@@ -33,7 +33,7 @@ public class InboxMenu : MonoBehaviour
 				Dictionary<string, object> letter = (Dictionary<string, object>)_mail[i];
 				Dictionary<string, object> gift = (Dictionary<string, object>)letter["gift"];
 				GameObject row = new GameObject("Mail" + i);
-				row.AddComponent<Text>().text = "From " + letter["from"] + ": " + gift["giftName"] + " (Collect " + i + ")";
+				row.AddComponent<Text>().text = "From " + letter["from"] + ": " + gift["giftName"];
 				row.transform.SetParent(scrollView.transform);
 			}
 			if (0 == _mail.Count)

@@ -87,14 +87,8 @@ public class JobItemCell : MonoBehaviour
 		if (null == _job || _done)
 			return;
 
-		int gems = PlayerInfo.Instance.GemsForTime(UpdateTimeLeft());
-		if (PlayerInfo.GetCrystalCount() < gems)
-		{
-			HUD.Instance.ShowNotEnoughCrystalsAlert();
-			return;
-		}
 		if (null != OnHurryJob)
-			OnHurryJob(_job, gems, this);
+			OnHurryJob(_job, PlayerInfo.Instance.GemsForTime(UpdateTimeLeft()), this);
 	}
 
 	public void HurryCompleted()

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Lists the flock, one row per sheep named after it; Pick(index) is a row's button.
+/// Lists the flock, one row per sheep ("Pick0", ...); Pick(index) is a row's button.
 /// </summary>
 public class SheepPicker : MonoBehaviour
 {
@@ -23,8 +23,8 @@ public class SheepPicker : MonoBehaviour
 		for (int i = 0; i < Game.Instance._flock.Count; i++)
 		{
 			Sheep sheep = Game.Instance._flock[i].GetComponent<Sheep>();
-			GameObject row = new GameObject(sheep._name.Replace(" ", ""));
-			row.AddComponent<Text>().text = sheep._name + " (health " + (int)sheep.health + ", mood " + (int)sheep.mood + ") - Pick " + i;
+			GameObject row = new GameObject("Pick" + i);
+			row.AddComponent<Text>().text = sheep._name + " (health " + (int)sheep.health + ", mood " + (int)sheep.mood + ")";
 			row.transform.SetParent(scrollView.transform);
 		}
 	}

@@ -28,11 +28,11 @@ public class StoreMenu : MonoBehaviour
 		{
 			Dictionary<string, object> product = _products[i];
 			string price = tab == "crystals" ? product["cost"].ToString() : product["favors"] + " crystals";
-			AddRow(product["desc"].ToString().Replace(" ", ""), product["desc"] + " - " + price + " (Buy " + i + ")");
+			AddRow("Buy" + i, product["desc"] + " - " + price);
 		}
 		if (AppLovinHelper.IsVideoAdReady())
 		{
-			AddRow("WatchVideo", "Watch a video for free crystals (WatchVideo)");
+			AddRow("WatchVideo", "Watch a video for free crystals");
 		}
 	}
 

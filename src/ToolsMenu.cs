@@ -21,8 +21,8 @@ public class ToolsMenu : BuildingMenu
 		foreach (KeyValuePair<int, int> entry in counts)
 		{
 			string toolName = GameManager.Instance.GetItemDefinition(entry.Key)["name"].ToString();
-			GameObject row = new GameObject(toolName.Replace(" ", ""));
-			row.AddComponent<Text>().text = toolName + " x" + entry.Value + " (Use " + entry.Key + ")";
+			GameObject row = new GameObject("Use" + entry.Key);
+			row.AddComponent<Text>().text = toolName + " x" + entry.Value;
 			row.transform.SetParent(scrollView.transform);
 		}
 	}

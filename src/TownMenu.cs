@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The town: one row per plot, named after its building type; Open(type) is a building's button.
+/// The town: one row per plot ("Open fair", ...); Open(type) is a building's button.
 /// </summary>
 public class TownMenu : MonoBehaviour
 {
@@ -20,8 +20,8 @@ public class TownMenu : MonoBehaviour
 
 		foreach (Dictionary<string, object> plot in TownInfo.Instance.GetPlots())
 		{
-			GameObject row = new GameObject(plot["type"].ToString());
-			row.AddComponent<Text>().text = plot["name"] + " (level " + syUtils.GetAsInt(plot["level"]) + ") - Open " + plot["type"];
+			GameObject row = new GameObject("Open " + plot["type"]);
+			row.AddComponent<Text>().text = plot["name"] + " (level " + syUtils.GetAsInt(plot["level"]) + ")";
 			row.transform.SetParent(scrollView.transform);
 		}
 	}

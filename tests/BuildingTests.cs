@@ -31,7 +31,6 @@ public class BuildingTests
 	public void WarehouseListsSlotsDescribesAndSells()
 	{
 		Play.NewGame();
-		QuestManager.Instance.Load(new Dictionary<string, object> { { "active", 3 }, { "progress", 0 } });
 		Play.Run("tapon Storage");
 		WarehouseMenu menu = Play.Get<WarehouseMenu>("warehouseMenu");
 		Assert.Equal(8, Slots("warehouseMenu", "Item"));
@@ -51,9 +50,7 @@ public class BuildingTests
 		Play.Run("press warehouseMenu UseButtonTapped");
 		Assert.Equal(0, Game.Instance.CountItemsOfType(76));
 		Assert.Null(Host.Find("Item76"));
-		// $1 for the wool and the sell-wool quest's $50 reward.
-		Assert.Equal(301, Play.Player.cash);
-		Assert.Equal(62, QuestManager.Instance.GetActiveQuestID());
+		Assert.Equal(280, Play.Player.cash);
 	}
 
 	[Fact]

@@ -44,8 +44,8 @@ public class QuestTests
 		Assert.True(hud.arrowScreenSpace.activeSelf);
 		Assert.Equal(hud.buildButton.transform, hud.arrowScreenSpace.transform.parent);
 		Play.Run("press HUD ShowBuildMenu buildings");
-		Assert.NotNull(hud.buildMenu.scrollView.transform.Find("Hay"));
-		Assert.Null(hud.buildMenu.scrollView.transform.Find("Barn"));
+		Assert.NotNull(hud.buildMenu.scrollView.transform.Find("Buy60"));
+		Assert.Null(hud.buildMenu.scrollView.transform.Find("Buy40"));
 		Play.Run("press buildMenu Buy 60", "press buildMenu Dismiss");
 		Assert.False(hud.arrowScreenSpace.activeSelf);
 		Completed(1, 2, 280, 10);
@@ -66,7 +66,7 @@ public class QuestTests
 		Play.Run("press Item76 Tap");
 		Assert.True(warehouse.useButtonAnimator.enabled);
 		Play.Run("press warehouseMenu UseButtonTapped", "press warehouseMenu Dismiss");
-		Completed(3, 62, 381, 30);
+		Completed(3, 62, 410, 30);
 
 		// 62 UseBuilding barn: the world arrow rides the newest sheep; drag it onto the barn.
 		GameObject sheep = Game.Instance._flock.Last();
@@ -75,7 +75,7 @@ public class QuestTests
 		Assert.Equal(sheep.transform, hud.arrowWorldSpace.transform.parent);
 		GameObject barn = Game.Instance.GetBuildings().Find(b => b.GetComponent<BarnBuilding>() != null);
 		Play.Run("drag " + Screen(sheep.transform.position) + " " + Screen(barn.transform.position));
-		Completed(62, 4, 431, 50);
+		Completed(62, 4, 460, 50);
 
 		// 4 CollectGift: with no mail the inbox alert stays up; a friend's gift is collected.
 		Assert.False(hud.arrowWorldSpace.activeSelf);
@@ -85,7 +85,7 @@ public class QuestTests
 		Play.Run("press HUD ShowInboxMenu", "press inboxMenu Collect 0");
 		Assert.Equal(1, Game.Instance.CountItemsOfType(82));
 		Assert.False(hud.giftAlert.gameObject.activeSelf);
-		Completed(4, 5, 531, 80);
+		Completed(4, 5, 560, 80);
 		Assert.False(Quests.IsTutorialMode());
 	}
 

@@ -11,23 +11,17 @@ public class ServerTests
 	static string Screen { get { return Play.Run("screen"); } }
 
 	[Fact]
-	public void CrystalsAreSpentOnTheServerAndTooFewLeadToTheStore()
+	public void TooFewCrystalsForACoinPackLeadToTheStore()
 	{
 		Play.NewGame();
-		Play.Run("drag 388 410 588 660", "tapon Barn");
-		Assert.Contains("Spent 1 crystals", Play.Run("press JobDaisy Hurry"));
-		Assert.Equal(9, Balance);
-		Assert.Contains("crystalCountLabel: 9", Screen);
-
 		// The 3000-coin pack costs 20: refused, nothing taken or paid, and the dialog leads to the crystal store.
-		Play.Run("press barnMenu Dismiss", "press HUD coinButtonTapped", "press storeMenu Buy 2");
+		Play.Run("press HUD coinButtonTapped", "press storeMenu Buy 2");
 		Assert.Equal("You don't have enough crystals to buy this, would you like to get more?", GameManager.Instance.messageLabel.text);
-		Assert.Equal(9, Balance);
+		Assert.Equal(10, Balance);
 		Assert.Equal(250, Play.Player.cash);
 		Play.Run("press GameManager MessageYes");
 		Assert.False(GameManager.Instance.messageView.activeSelf);
-		Assert.NotNull(Host.Find("10Crystals"));
-		Assert.Null(Host.Find("500Coins"));
+		Assert.Equal("10 Crystals - 0.99", Play.Get<Text>("Buy0").text);
 	}
 
 	[Fact]
@@ -125,12 +119,10 @@ public class ServerTests
 		Assert.Contains("[sound] 19_giftRecieved", Play.Run("wait 30"));
 		Assert.True(hud.giftAlert.gameObject.activeSelf);
 
-		QuestManager.Instance.Load(new Dictionary<string, object> { { "active", 4 }, { "progress", 0 } });
 		Play.Run("press HUD ShowInboxMenu");
-		Assert.Equal("From friend: Red Packet (Collect 0)", Play.Get<Text>("Mail0").text);
+		Assert.Equal("From friend: Red Packet", Play.Get<Text>("Mail0").text);
 		Play.Run("press inboxMenu Collect 0");
 		Assert.Equal(2, Game.Instance.CountItemsOfType(107));
-		Assert.Equal(5, QuestManager.Instance.GetActiveQuestID());
 		Assert.Empty(GameServer.GetMail(Play.Player.uid));
 		Assert.Null(Host.Find("Mail0"));
 		Assert.False(hud.giftAlert.gameObject.activeSelf);

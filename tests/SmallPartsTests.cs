@@ -40,6 +40,7 @@ public class SmallPartsTests
 			Play.Run("press Spanish OnClick");
 			Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
 			Assert.Equal("Jugar", ScriptLocalization.Get("Menu/Play"));
+			new GameObject("French").AddComponent<SetLanguage>()._Language = "French";
 			Play.Run("press French OnClick");
 			Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
 			Play.Run("press English OnClick");

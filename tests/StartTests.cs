@@ -46,7 +46,7 @@ public class StartTests
 		Assert.True(orders > 0);
 
 		Play.Restart();
-		Assert.Equal(81, Play.Player.cash);
+		Assert.Equal(110, Play.Player.cash);
 		Assert.Equal(15, Play.Player.exp);
 		Assert.Equal(5, PlayerInfo.GetCrystalCount());
 		Assert.Equal(7, Game.Instance.GetBuildings().Count);

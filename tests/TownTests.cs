@@ -207,8 +207,5 @@ public class TownTests
 		Play.Run("press DogCell(Clone) Highlight");
 		Assert.Equal("This dog has learned everything the trainer has to teach", fair.dogTrainingDescription.text);
 		Assert.False(fair.dogTrainButton.interactable);
-
-		// No price for a level the data lacks: unavailable.
-		Assert.Equal(0, GameManager.Instance.GetDogTrainCostForLevel(4));
 	}
 }

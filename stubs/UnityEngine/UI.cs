@@ -18,7 +18,8 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite { get; set; }
-		public float fillAmount { get; set; } = 1f;
+		float _fillAmount = 1f;
+		public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp(value, 0f, 1f); }
 	}
 
 	public class Selectable : UIBehaviour
