@@ -23,6 +23,8 @@ public class ArrowSheepTutorial : MonoBehaviour {
 				}
 
 			}
+			if (null == targetSheep)
+				return;
 			Building building = Game.Instance.FindClosestBuildingOfType (requireTypeID, targetSheep.transform.position, false);
 			if(null != building)
 			{
@@ -41,7 +43,7 @@ public class ArrowSheepTutorial : MonoBehaviour {
 	void Update()
 	{
 
-		if (_questType == QuestManager.QuestRequireType.QuestRequirement_UseBuilding ) {
+		if (_questType == QuestManager.QuestRequireType.QuestRequirement_UseBuilding && null != targetBuilding) {
 		
 			// Moves at velocity units per second toward the building; on arrival it jumps back
 			// above the sheep, so the path repeats.

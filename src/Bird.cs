@@ -53,14 +53,10 @@ public class Bird : MonoBehaviour
 			flipHorizontal = true;
 		}
 
-		// The flip negates the current scale, so two flipped calls in a row restore the original
-		// facing.
-		if (flipHorizontal)
-		{
-			Vector3 scale = transform.localScale;
-			scale.x *= -1;
-			transform.localScale = scale;
-		}
+		// The flip sets the sign of the scale, so each call faces the bird the way of its velocity.
+		Vector3 scale = transform.localScale;
+		scale.x = flipHorizontal ? -Mathf.Abs(scale.x) : Mathf.Abs(scale.x);
+		transform.localScale = scale;
 	}
 
 	void Update()

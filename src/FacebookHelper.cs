@@ -122,13 +122,14 @@ public class FacebookHelper : MonoBehaviour {
             return;
         }
 
-        // friendsList is replaced from the "data" entry of the reply. A reply with no dictionary
-        // leaves it unchanged.
+        // friendsList is replaced from the "data" entry of the reply. A reply with no dictionary or
+        // no "data" entry leaves it unchanged.
         FB.API("/me/friends?fields=first_name,name,picture", HttpMethod.GET, (IGraphResult result) => {
                 if (result.ResultDictionary != null) {
 
                     foreach(string key in result.ResultDictionary.Keys) {
                         Debug.Log(key + " : " + result.ResultDictionary[key]);
+                        if (key != "data") continue;
 
                         friendsList = (List<object>)result.ResultDictionary["data"];
                         Debug.Log("Found " + friendsList.Count + " friends");
@@ -182,7 +183,7 @@ public class FacebookHelper : MonoBehaviour {
                     if (result.ResultDictionary.ContainsKey("to")) {
                         object friendsStuff;
                         if(result.ResultDictionary.TryGetValue("to", out friendsStuff)) {
-                            var friendIDs = (List<string>) friendsStuff;
+                            var friendIDs = ((List<object>) friendsStuff).ConvertAll(friendID => friendID.ToString());
                             // The server is told about every recipient, but the post office use is
                             // counted only for a non-empty request ID.
                             NetworkManager.Instance.RequestUserSendGift (giftInfo, friendIDs, "facebook");

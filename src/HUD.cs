@@ -170,6 +170,9 @@ public class HUD : MonoBehaviour {
 		CameraMovement.OnCameraMove -= this.HideDogDetailView;
 		CameraMovement.OnCameraMove -= this.ExitCommandMode;
 		Sheep.OnDragSheep			-= this.HideSheepDetailView;
+		Sheep.OnDragSheep			-= this.Sheep_OnDragSheep;
+		Dog.OnDragDog				-= this.HideDogDetailView;
+		Dog.OnDragDog				-= this.Dog_OnDragDog;
 		QuestManager.OnShowNewQuest -= this.ShowNewQuestDialog;
 	}
 
@@ -301,8 +304,9 @@ public class HUD : MonoBehaviour {
 			RaycastHit2D[] hits = new RaycastHit2D[5];
 			int hitCount = Physics2D.GetRayIntersectionNonAlloc(ray, hits);
 			if (hitCount > 0) {
-				// Starts from the first hit and switches only on a strictly higher priority, so
-				// among equal priorities the order Physics2D returns decides.
+				// Starts from the first hit and switches only on a strictly higher priority (or away
+				// from a hit with no entity), so among equal priorities the order Physics2D returns
+				// decides.
 				GameObject gameObject = hits[0].collider.gameObject;
 				GameEntity info = gameObject.GetComponent<GameEntity>();
 				for (int i = 0; i < hitCount; ++i) {
@@ -312,9 +316,10 @@ public class HUD : MonoBehaviour {
 					if (curGameObject == gameObject)
 						continue;
 					
-					if (GetSelectionPriority(info.type) < GetSelectionPriority(curGameObject.GetComponent<GameEntity>().type)) {
+					GameEntity curInfo = curGameObject.GetComponent<GameEntity>();
+					if (null != curInfo && (null == info || GetSelectionPriority(info.type) < GetSelectionPriority(curInfo.type))) {
 						gameObject = curGameObject;
-						info = curGameObject.GetComponent<GameEntity>();
+						info = curInfo;
 					}
 				}
 
@@ -960,6 +965,9 @@ public class HUD : MonoBehaviour {
 		if (this.interactionMode == InteractionMode.Mode_Command || this.interactionMode == InteractionMode.Mode_UseItem) {
 			this.ExitCommandMode();
 		}
+		if (this.interactionMode == InteractionMode.Mode_UseItem) {
+			this.HideActiveItem();
+		}
 		
 		if (this.interactionMode == InteractionMode.Mode_Placing ||
 		    this.interactionMode == InteractionMode.Mode_MoveBuilding) {
@@ -1076,10 +1084,10 @@ public class HUD : MonoBehaviour {
 			this.arrowWorldSpace.SetActive(false);
 		}
 		
-		ArrowSheepTutorial sheepArrow = this.arrowScreenSpace.GetComponent<ArrowSheepTutorial>();
+		ArrowSheepTutorial sheepArrow = null != this.arrowWorldSpace ? this.arrowWorldSpace.GetComponent<ArrowSheepTutorial>() : null;
 		while (null != sheepArrow) {
-			GameObject.Destroy(sheepArrow);
-			sheepArrow = this.arrowScreenSpace.GetComponent<ArrowSheepTutorial>();
+			GameObject.DestroyImmediate(sheepArrow);
+			sheepArrow = this.arrowWorldSpace.GetComponent<ArrowSheepTutorial>();
 		}
 		this.arrowScreenSpace.SetActive(false);
 	}

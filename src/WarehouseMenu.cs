@@ -264,11 +264,13 @@ public class WarehouseMenu : BuildingMenu {
     }
 
     /// <summary>
-    /// Needs a highlighted item, and _highLighted is cleared after each sale. Resource, material,
-    /// craft and booster items are sold, food is placed, and other categories do nothing.
+    /// Does nothing without a highlighted item, and _highLighted is cleared after each sale. Resource,
+    /// material, craft and booster items are sold, food is placed, and other categories do nothing.
     /// </summary>
     public void UseButtonTapped()
     {
+        if ( null == this._highLighted )
+            return;
         Dictionary<string, object> itemDefinition = GameManager.Instance.GetItemDefinition( this._highLighted.itemTypeID );
 		GameEntity.ItemCategory category = (GameEntity.ItemCategory)syUtils.GetAsInt ( itemDefinition["category"] );
         

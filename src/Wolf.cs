@@ -74,7 +74,7 @@ public class Wolf : GameEntity
 		
 		float distanceMoved = velocity.magnitude * Time.deltaTime;
 		
-		float distFromHome = Vector3.Distance(currentPosition, walkingGoal);
+		float distFromHome = Vector2.Distance(currentPosition, walkingGoal);
 		
 		// Snaps to the goal when this frame's step would overshoot it.
 		if(distanceMoved > distFromHome)
@@ -257,7 +257,7 @@ public class Wolf : GameEntity
         
         float distanceMoved = velocity.magnitude * Time.deltaTime;
         
-        float distFromGoal = Vector3.Distance(currentPosition, walkingGoal);
+        float distFromGoal = Vector2.Distance(currentPosition, walkingGoal);
 
         // The state machine advances only on frames where the wolf reaches its goal.
         if (distanceMoved > distFromGoal)

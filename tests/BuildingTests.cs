@@ -50,6 +50,9 @@ public class BuildingTests
 		Assert.Equal(0, Game.Instance.CountItemsOfType(76));
 		Assert.Null(Host.Find("Item76"));
 		Assert.Equal(280, Play.Player.cash);
+		// The sale clears the selection: Use again does nothing.
+		Assert.DoesNotContain("error", Play.Run("press warehouseMenu UseButtonTapped"));
+		Assert.Equal(280, Play.Player.cash);
 	}
 
 	[Fact]

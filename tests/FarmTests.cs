@@ -164,6 +164,10 @@ public class FarmTests
 		Play.NewGame();
 		Transform daisy = Game.Instance._flock[0].transform;
 		daisy.position = Host.Find("Dog").transform.position;
+		// A collider with no entity on top is passed over.
+		GameObject fence = new GameObject("Fence");
+		fence.AddComponent<BoxCollider2D>().size = new Vector2(48, 48);
+		fence.transform.position = daisy.position;
 		Assert.Contains("Daisy looks up", Play.Run("tapon Dog"));
 		daisy.position = Host.Find("Barn").transform.position;
 		Assert.Contains("Daisy looks up", Play.Run("tap 512 5", "tapon Barn"));

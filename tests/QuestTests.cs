@@ -79,6 +79,7 @@ public class QuestTests
 
 		// 4 CollectGift: with no mail the inbox alert stays up; a friend's gift is collected.
 		Assert.False(hud.arrowWorldSpace.activeSelf);
+		Assert.Null(hud.arrowWorldSpace.GetComponent<ArrowSheepTutorial>());
 		Play.Run("wait 31");
 		Assert.True(hud.giftAlert.gameObject.activeSelf);
 		GameServer.SendGift("friend", Play.Player.uid, new Dictionary<string, object> { {"giftName", "Rose"}, {"itemID", 82} });

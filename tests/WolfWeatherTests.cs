@@ -69,6 +69,8 @@ public class WolfWeatherTests
 	public void WolfHuntsTheNearestSheepScaresItAndPicksTheNext()
 	{
 		Play.NewGame();
+		// A prefab drawn in front: the wolf keeps that depth and still reaches its goals.
+		((GameObject)Resources.Load("Prefabs/Wolf")).transform.position = new Vector3(0, 0, -5);
 		Play.Player.wolfLastAppearTime = 0;
 		Play.Run("wait 0.1");
 		Wolf wolf = TheWolf;

@@ -83,7 +83,7 @@ namespace Facebook.Unity
 			UnityEngine.Debug.Log("FB: app request \"" + message + "\" to " + string.Join(",", recipients) + " data " + data);
 			if (callback == null) return;
 			if (!IsLoggedIn || recipients.Count == 0) { callback(Cancelled()); return; }
-			callback(new FBResult(new Dictionary<string, object> { { "request", Guid.NewGuid().ToString("N") }, { "to", recipients } }));
+			callback(new FBResult(new Dictionary<string, object> { { "request", Guid.NewGuid().ToString("N") }, { "to", new List<object>(recipients) } }));
 		}
 
 		public static class Canvas

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (plain stand-in: no physics simulation, rendering or animation): the frame loop, the
-// lifecycle messages found by reflection, coroutines, Instantiate (deep clone) and deferred Destroy. Engine is the
-// host's entry point (stand-in only).
+// lifecycle messages found by reflection, coroutines, Instantiate (deep clone), deferred Destroy and DestroyImmediate.
+// Engine is the host's entry point (stand-in only).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,6 +136,13 @@ namespace UnityEngine
 			if (t > 0) { doomed.Add((o, Time.t + t)); return; }
 			Mark(o);
 			doomed.Add((o, 0));
+		}
+
+		internal static void DestroyImmediate(Object o)
+		{
+			if (o == null || o is Transform) return;
+			Mark(o);
+			Kill(o);
 		}
 
 		static void Mark(Object o)

@@ -28,6 +28,7 @@ namespace UnityEngine
 		public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
 		public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
+		public static void DestroyImmediate(Object obj) => Engine.DestroyImmediate(obj);
 		public static void DontDestroyOnLoad(Object target) { }
 		public static GameObject Instantiate(GameObject original) => Engine.Clone(original);
 
