@@ -56,7 +56,7 @@ public class BestInShow : MonoBehaviour {
 			Destroy(playerFrame.gameObject);
 		}
 
-		GameObject go = (GameObject)Instantiate(playerFramePrefab);
+		GameObject go = Instantiate(playerFramePrefab);
 		go.transform.SetParent(playerPanel.transform);
 		go.transform.localScale = Vector3.one;
 		go.GetComponent<RectTransform>().sizeDelta = Vector2.zero;

@@ -158,7 +158,7 @@ public class FairMenu : MonoBehaviour
             Dog dog = dogGameObject.GetComponent<Dog>();
             if (null != dog)
             {
-                GameObject cell = (GameObject)Instantiate (dogCellPrefab);
+                GameObject cell = Instantiate (dogCellPrefab);
 
                 cell.transform.SetParent (scrollView.transform);
 

@@ -950,7 +950,7 @@ public class HUD : MonoBehaviour {
 	/// Each call creates a new message object under the top panel.
 	/// </summary>
 	public void DisplayMessage(string msg) {
-		GameObject obj = Instantiate(this.messagePrefab) as GameObject;
+		GameObject obj = Instantiate(this.messagePrefab);
 		obj.transform.SetParent(this.topPanel.transform);
 		
 		// SetParent keeps the world scale by default, so the scale is reset to stay at the
@@ -1056,7 +1056,7 @@ public class HUD : MonoBehaviour {
 	public void ShowTutorialArrow(GameObject target) {
 		if (null == this.arrowWorldSpace) {
 			// The world arrow is created on first use and reused afterwards.
-			this.arrowWorldSpace = Instantiate(this.arrowPrefab) as GameObject;
+			this.arrowWorldSpace = Instantiate(this.arrowPrefab);
 		}
 		
 		this.arrowWorldSpace.SetActive(true);
@@ -1071,11 +1071,11 @@ public class HUD : MonoBehaviour {
 
 	public void ShowTutorialArrowForQuest(QuestManager.QuestRequireType questType, int requiredItemType, int questID) {
 		if (null == this.arrowWorldSpace) {
-			this.arrowWorldSpace = Instantiate(this.arrowPrefab) as GameObject;
+			this.arrowWorldSpace = Instantiate(this.arrowPrefab);
 		}
 		
 		this.arrowWorldSpace.SetActive(true);
-		ArrowSheepTutorial sheepArrow = this.arrowWorldSpace.AddComponent<ArrowSheepTutorial>() as ArrowSheepTutorial;
+		ArrowSheepTutorial sheepArrow = this.arrowWorldSpace.AddComponent<ArrowSheepTutorial>();
 		sheepArrow.InitWithQuestType(questType, requiredItemType, questID);
 	}
 

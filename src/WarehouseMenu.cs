@@ -91,7 +91,7 @@ public class WarehouseMenu : BuildingMenu {
                 continue;
             }
 
-            GameObject go = (GameObject)GameObject.Instantiate( this.inventoryItemPrefab );
+            GameObject go = GameObject.Instantiate( this.inventoryItemPrefab );
             go.transform.SetParent( this.scrollView.transform );
             go.transform.localScale = Vector3.one;
             // A zero sizeDelta makes the cell's size come from its anchors within the parent.
@@ -148,7 +148,7 @@ public class WarehouseMenu : BuildingMenu {
 
         for ( int i = 0; i < numEmptySlots; ++i )
         {
-            GameObject go = (GameObject)GameObject.Instantiate( this.inventoryItemPrefab );
+            GameObject go = GameObject.Instantiate( this.inventoryItemPrefab );
             go.transform.SetParent( this.scrollView.transform );
             go.transform.localScale = Vector3.one;
             go.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
@@ -164,7 +164,7 @@ public class WarehouseMenu : BuildingMenu {
         // are shown.
         for ( int i=0, n=Mathf.Min(3, maxCapacity - levelCapacity); i<n; ++i)
         {
-            GameObject go = (GameObject)GameObject.Instantiate( this.inventoryItemPrefab );
+            GameObject go = GameObject.Instantiate( this.inventoryItemPrefab );
             go.transform.SetParent( this.scrollView.transform );
             go.transform.localScale = Vector3.one;
             go.GetComponent<RectTransform>().sizeDelta = Vector2.zero;

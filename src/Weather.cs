@@ -154,7 +154,7 @@ public class Weather:MonoBehaviour
     {
         for (int i = 0; i < count; ++i)
         {
-            GameObject go = (GameObject)Instantiate(cloudPrefab);
+            GameObject go = Instantiate(cloudPrefab);
 
             go.transform.SetParent(this.cloudGroup.transform);
 

@@ -48,7 +48,7 @@ public class Wolf : GameEntity
 	public static GameObject CreateWolf( Vector3 pos )
 	{
 		GameObject prefab = Resources.Load("Prefabs/Wolf") as GameObject;
-		GameObject wolf = (GameObject) GameObject.Instantiate(prefab);
+		GameObject wolf = GameObject.Instantiate(prefab);
 
         Wolf wolfComp = wolf.GetComponent<Wolf>();
 
