@@ -376,13 +376,13 @@ public class HUD : MonoBehaviour {
 						case GameEntity.ObjectType.Object_Decoration:
 						case GameEntity.ObjectType.Object_Food:
 							if (info.IsPoisonousMushroom) {
-								Item obstruct = Game.Instance.FindToolOfType(37);
-								if (null != obstruct) {
+								Item gloves = Game.Instance.FindToolOfType(37);
+								if (null != gloves) {
 									// The mushroom is made the selection before the tool is
 									// activated so that the tool acts on it. The tool type ID is
 									// passed as it stands.
 									this._selected = info.gameObject;
-									this.SetActiveItem(obstruct);
+									this.SetActiveItem(gloves);
 								} else {
 									DisplayMessage ("Poisonous mushrooms must be removed with gloves. You can find them in the Supplies Tab");
 								}

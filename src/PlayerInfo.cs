@@ -10,8 +10,8 @@ using UnityEngine;
 public class PlayerInfo : MonoBehaviour
 {
     // Wolf
-    public const ulong wolfWaitTimeMin = 3 * 60 * 60;   // 3 hours
-    public const ulong wolfWaitTimeMax = 2 * 60 * 60;   // 2 hours
+    public const ulong wolfWaitTimeMax = 3 * 60 * 60;   // 3 hours
+    public const ulong wolfWaitTimeMin = 2 * 60 * 60;   // 2 hours
     
     private static PlayerInfo instance = null;
     
@@ -86,7 +86,7 @@ public class PlayerInfo : MonoBehaviour
     ////////////////////////////////////////////////////////////  
     // LOADER
     
-    public static string GetUUDID()
+    public static string GetUUID()
     {
         // Returns a fresh random GUID on every call. The ID stays stable across launches only
         // because NewPlayer stores it in PlayerPrefs.
@@ -137,13 +137,13 @@ public class PlayerInfo : MonoBehaviour
             if(success == true && FacebookHelper.fbID.Length > 0) {
                 Debug.Log("FacebookLogin: " + FacebookHelper.fbID);
 
-                bool checkAcountCompleted = false;
+                bool checkAccountCompleted = false;
 
 				NetworkManager.Instance.RequestCheckForExistingAccount("",FacebookHelper.fbID,"","",(accounts) => {
                     if(accounts != null) {
                         Debug.Log(accounts.Count);
                         
-                        checkAcountCompleted = true;
+                        checkAccountCompleted = true;
                         if(accounts.Count > 0) {
                             Dictionary <string, object> player = (Dictionary <string, object>) accounts[0];
                             uid = player["id"].ToString();
@@ -185,7 +185,7 @@ public class PlayerInfo : MonoBehaviour
             
             Debug.Log("FacebookLogin: " + FacebookHelper.fbID);
 
-            bool checkAcountCompleted = false;
+            bool checkAccountCompleted = false;
 			
 			NetworkManager.Instance.RequestCheckForExistingAccount("", FacebookHelper.fbID,"","",(accounts) => {
                 if(accounts != null) {
@@ -214,10 +214,10 @@ public class PlayerInfo : MonoBehaviour
                 }
                 // This is set even when accounts is null, so the wait loop below always ends once
                 // the request answers.
-                checkAcountCompleted = true;
+                checkAccountCompleted = true;
             });
             
-            while (checkAcountCompleted == false) {
+            while (checkAccountCompleted == false) {
                 yield return null;
             }
         }
@@ -273,7 +273,7 @@ public class PlayerInfo : MonoBehaviour
     // Called on log in only - local states should not change after this
     public void NewPlayer()
     {
-        uid = GetUUDID();
+        uid = GetUUID();
         exp = 0;
         fairScore = 0;
         level = 1;
@@ -400,12 +400,12 @@ public class PlayerInfo : MonoBehaviour
         obj.Add("items", itemList);
         
         List <object> flockList = new List <object>();
-        List <GameObject> sheep = Game.Instance._flock;
-        foreach(GameObject s in sheep) {
-            Sheep ship = s.GetComponent <Sheep>();
-            if(null != ship) {
-                Dictionary <string, object> shipData = ship.Encode();
-                flockList.Add(shipData);
+        List <GameObject> flock = Game.Instance._flock;
+        foreach(GameObject s in flock) {
+            Sheep sheep = s.GetComponent <Sheep>();
+            if(null != sheep) {
+                Dictionary <string, object> sheepData = sheep.Encode();
+                flockList.Add(sheepData);
             }
         }
         obj.Add("flock", flockList);
@@ -487,13 +487,13 @@ public class PlayerInfo : MonoBehaviour
         }
         
         if(farmData.ContainsKey("flock")) {
-            List <object> items = (List <object>)farmData["flock"];
-            Game.Instance.LoadFlock(items);
+            List <object> flock = (List <object>)farmData["flock"];
+            Game.Instance.LoadFlock(flock);
         }
 
         if(farmData.ContainsKey("dogs")) {
-            List <object> items = (List <object>)farmData["dogs"];
-            Game.Instance.LoadDogs(items);
+            List <object> dogs = (List <object>)farmData["dogs"];
+            Game.Instance.LoadDogs(dogs);
         }
 
         // Quests and orders belong to the local player, so they are not loaded while visiting
@@ -699,15 +699,15 @@ public class PlayerInfo : MonoBehaviour
         
         // Create order items
         for(int i = 0; i < numItems; i++) {
-            int aidx = 0;
+            int attempts = 0;
             
             bool foundMatch = false;
             int itemID = 0;
             // Up to 10 draws look for an ID not already in this order. If every draw repeats,
             // itemID stays 0 and the slot is dropped, so the order can hold fewer items than
             // numItems.
-            while(aidx < 10 && !foundMatch) {
-                aidx ++;
+            while(attempts < 10 && !foundMatch) {
+                attempts ++;
                 
                 int randomIndex = UnityEngine.Random.Range(0, availableItems.Count);
                 int itemIndexForOrder = availableItems[randomIndex];

@@ -74,10 +74,10 @@ public class Wolf : GameEntity
 		
 		float distanceMoved = velocity.magnitude * Time.deltaTime;
 		
-		float distFromHome = Vector2.Distance(currentPosition, walkingGoal);
+		float distFromGoal = Vector2.Distance(currentPosition, walkingGoal);
 		
 		// Snaps to the goal when this frame's step would overshoot it.
-		if(distanceMoved > distFromHome)
+		if(distanceMoved > distFromGoal)
 		{
 			Vector3 temp = transform.position;
 			
@@ -123,8 +123,8 @@ public class Wolf : GameEntity
         // zero, so velocity is zero.
         homeToGoal.Normalize();
 
-		float multiply = 60f;
-		velocity = homeToGoal * multiply;
+		float speed = 60f;
+		velocity = homeToGoal * speed;
 		
 		SheepFacing oldFacing = facing;
 
