@@ -101,8 +101,7 @@ public class BarnMenu : BuildingMenu
 				if (client == jobclient)
 				{
 					
-					int duration = 1;
-					jobInProgress["duration"] = duration;
+					jobInProgress["duration"] = 1;
 					break;
 				}
 			}

@@ -91,8 +91,7 @@ public class BathMenu : BuildingMenu
 				if (client == jobclient)
 				{
 					
-					int duration = 1;
-					jobInProgress["duration"] = duration;
+					jobInProgress["duration"] = 1;
 					break;
 				}
 			}

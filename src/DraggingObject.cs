@@ -88,7 +88,7 @@ public class DraggingObject : MonoBehaviour
         if (r != null)
         {
 
-            GetComponent<SpriteRenderer>().sortingOrder = 1;
+            r.sortingOrder = 1;
         }
     }
 }

@@ -149,7 +149,7 @@ public class FairMenu : MonoBehaviour
             dogTrainingDescription.text = "You have no dogs to train!";
         }
         // Training stays disabled until Highlight receives a selected dog.
-        dogTrainButton.GetComponent<Button>().interactable = false;
+        dogTrainButton.interactable = false;
 
         titleLabel.text = "Choose which dog to train:";
 

@@ -1015,7 +1015,6 @@ public class HUD : MonoBehaviour {
 	}
 
 	public void ShowQuestCompletedDialogue(int questID) {
-		Dictionary<string,System.Object> questDefinition = GameManager.Instance.GetQuestDefinition(questID);
 		this.questMenu.ShowCompletedQuest(questID);
 	}
 

@@ -90,8 +90,7 @@ public class PlayerInfo : MonoBehaviour
     {
         // Returns a fresh random GUID on every call. The ID stays stable across launches only
         // because NewPlayer stores it in PlayerPrefs.
-        string UUID = Guid.NewGuid().ToString();
-        return UUID;
+        return Guid.NewGuid().ToString();
 	}
     
     public bool LoadPlayerInfoFromDevice()
@@ -137,13 +136,10 @@ public class PlayerInfo : MonoBehaviour
             if(success == true && FacebookHelper.fbID.Length > 0) {
                 Debug.Log("FacebookLogin: " + FacebookHelper.fbID);
 
-                bool checkAccountCompleted = false;
-
 				NetworkManager.Instance.RequestCheckForExistingAccount("",FacebookHelper.fbID,"","",(accounts) => {
                     if(accounts != null) {
                         Debug.Log(accounts.Count);
                         
-                        checkAccountCompleted = true;
                         if(accounts.Count > 0) {
                             Dictionary <string, object> player = (Dictionary <string, object>) accounts[0];
                             uid = player["id"].ToString();
@@ -439,7 +435,7 @@ public class PlayerInfo : MonoBehaviour
         object rainLastUsedTimeObject;
         if (farmData.TryGetValue("rainlastusedtime", out rainLastUsedTimeObject))
         {            
-            rainLastUsedTime = syUtils.GetAsLong(farmData["rainlastusedtime"]);            
+            rainLastUsedTime = syUtils.GetAsLong(rainLastUsedTimeObject);            
         }
 
         if(farmData.ContainsKey("crystal_rate")) {
@@ -666,7 +662,7 @@ public class PlayerInfo : MonoBehaviour
         
         List <object> reqdItems = new List<object>();
         // Called here to prune expired orders before the new one is added.
-        List <Dictionary <string, object>> currentOrders = PlayerInfo.Instance.GetCurrentOrders();
+        PlayerInfo.Instance.GetCurrentOrders();
 
         List <object> itemsForOrder = GameManager.Instance.GetItemsForOrderType(orderType);
 

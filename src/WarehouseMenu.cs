@@ -79,8 +79,6 @@ public class WarehouseMenu : BuildingMenu {
         Dictionary<string, object> maxInfo = (Dictionary<string, object>)levels[ levels.Count - 1 ];
         int maxCapacity = syUtils.GetAsInt( maxInfo["capacity"] );
 
-        int itemCount = 0;
-        
         for ( int i = 0; i < inventory.Count; ++i )
         {
             Item item = inventory[i];
@@ -139,7 +137,6 @@ public class WarehouseMenu : BuildingMenu {
                 }
             }
 
-            itemCount += 1;
         }
 
         // For example, capacity 20 with 17 items gives 3 empty slots. If items exceed capacity the
@@ -157,7 +154,6 @@ public class WarehouseMenu : BuildingMenu {
             inventoryItem.icon.gameObject.SetActive(false);
             inventoryItem.valueLabel.gameObject.SetActive(false);
             inventoryItem.lockView.gameObject.SetActive(false);
-			itemCount += 1;
         }
 
         // Shows at most three locked slots. At the top level max equals current capacity, so none

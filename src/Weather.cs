@@ -266,8 +266,6 @@ public class Weather:MonoBehaviour
 
 		float duration = 0;
 
-        ulong absoluteTime = Game.Instance.GetAbsoluteMachineTime();
-
         if (!this.isRaining)
         {
             if ( this.ShouldRain() )
@@ -350,7 +348,7 @@ public class Weather:MonoBehaviour
     {
         ulong absoluteTime = Game.Instance.GetAbsoluteMachineTime();
 
-        int cloudCount = this.cloudGroup.transform.gameObject.GetComponentsInChildren<Cloud>().Length;
+        int cloudCount = this.cloudGroup.GetComponentsInChildren<Cloud>().Length;
 
         // The spawn time is static, so spacing is kept across scene loads and instances.
         if ( this.enableClouds && cloudCount < this.maxClouds && (absoluteTime - Weather.s_LastCloudSpawnTime) > this.cloudSpawnInterval )
