@@ -11,9 +11,9 @@ public class ArrowSheepTutorial : MonoBehaviour {
 	public void InitWithQuestType(QuestManager.QuestRequireType questType, int requireTypeID, int questID)
 	{
 		_questType = questType;
-		// Only the UseBuilding quest with require type 40 places the arrow. Quest 62 starts from
+		// Only the UseBuilding quest for the barn places the arrow. Quest 62 starts from
 		// the newest sheep in the flock, others from the first.
-		if (questType == QuestManager.QuestRequireType.QuestRequirement_UseBuilding && requireTypeID == 40) {
+		if (questType == QuestManager.QuestRequireType.QuestRequirement_UseBuilding && requireTypeID == (int)Building.BuildingType.BuildingType_Barn) {
 			List<GameObject> _flock = Game.Instance._flock;
 			if (_flock != null && _flock.Count > 0) {
 				if(questID == 62){

@@ -114,7 +114,7 @@ public class WarehouseMenu : BuildingMenu {
             {
                 inventoryItem.valueLabel.text = "?";
             }
-            else if (syUtils.GetAsInt(itemDefinition["category"]) == 2)
+            else if (syUtils.GetAsInt(itemDefinition["category"]) == (int)GameEntity.ItemCategory.Category_Food)
             {
                 inventoryItem.valueLabel.text = (item.value).ToString() + "%";
             }
@@ -224,7 +224,7 @@ public class WarehouseMenu : BuildingMenu {
             {
                 this.useButtonLabel.text = "Open";
             }
-            else if (category == 2 || category == 5)
+            else if (category == (int)GameEntity.ItemCategory.Category_Food || category == (int)GameEntity.ItemCategory.Category_Supplies)
             {
                 this.useButtonLabel.text = "Use";
             }
