@@ -136,7 +136,6 @@ public class WarehouseMenu : BuildingMenu {
                     }
                 }
             }
-
         }
 
         // For example, capacity 20 with 17 items gives 3 empty slots. If items exceed capacity the
